@@ -1,0 +1,10 @@
+namespace ProFlightPlugin.MSSimConnect
+{
+    /// <summary>
+    /// Identifiers for SimConnect variables.
+    /// </summary>
+    internal enum SimConnectVar
+    {
+        TotalGearPosition = 0
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Zalvazo.Interfaces
+{
+    [CLSCompliant(false)]
+    public interface IWPFSettingsPage
+    {
+        void ApplyLocalisationStrings();
+        void Uninitialize();
+        bool IsEnabled { get; set; }
+    }
+}
