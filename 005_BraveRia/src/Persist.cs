@@ -159,7 +159,12 @@ namespace BraveRia
             /// <summary>
             /// writing, skipping default values
             /// </summary>
-            SkipDefaults = 0x00000002
+            SkipDefaults = 0x00000002,
+
+            /// <summary>
+            /// writing as saved in a file: the defaults are skipped
+            /// </summary>
+            Save = SkipDefaults
         };
 
         /// <summary>

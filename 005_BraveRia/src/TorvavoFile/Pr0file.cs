@@ -1,0 +1,124 @@
+using System.IO;
+using System.Windows.Forms;
+using BraveRia;
+
+namespace TorvavoFile
+{
+    /// <summary>
+    /// A document held in a .pr0 file
+    /// </summary>
+    public interface IFile
+    {
+        Base Root
+        {
+            get;
+            set;
+        }
+
+        void Close();
+
+        bool New();
+
+        bool Open(string path);
+
+        void Print(Control control);
+
+        bool Save(string path);
+    }
+
+    /// <summary>
+    /// A profile document: its node tree, read from and written to .pr0 text
+    /// </summary>
+    public class Pr0file
+    {
+        private Base m_root;
+        private string m_errorString;
+        private MsgList m_messages = new MsgList();
+
+        /// <summary>
+        /// Root of the profile tree, or null when no document is open
+        /// </summary>
+        public Base Root
+        {
+            get
+            {
+                return m_root;
+            }
+            set
+            {
+                m_root = value;
+            }
+        }
+
+        /// <summary>
+        /// The reader's error from the last failed Open
+        /// </summary>
+        public string ErrorString
+        {
+            get
+            {
+                return m_errorString;
+            }
+        }
+
+        /// <summary>
+        /// Warnings and errors about values of the last Open
+        /// </summary>
+        public IMsgList Messages
+        {
+            get
+            {
+                return m_messages;
+            }
+        }
+
+        /// <summary>
+        /// Start an empty document
+        /// </summary>
+        public bool New()
+        {
+            Close();
+            return true;
+        }
+
+        /// <summary>
+        /// Read a document; on failure no tree is kept
+        /// </summary>
+        public bool Open(string path)
+        {
+            Close();
+            ElementHandler handler = new ElementHandler(new NodeSchema(), m_messages);
+            Read_Pr0 reader = new Read_Pr0();
+            bool ok;
+            using (StreamReader sr = new StreamReader(path))
+            {
+                ok = reader.Read(sr, handler);
+            }
+            m_errorString = reader.ErrorString;
+            m_root = ok ? handler.Root : null;
+            return ok;
+        }
+
+        /// <summary>
+        /// Write the document
+        /// </summary>
+        public bool Save(string path)
+        {
+            using (StreamWriter sw = new StreamWriter(path))
+            {
+                new WritePr0().Write(m_root, sw);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Drop the document
+        /// </summary>
+        public void Close()
+        {
+            m_root = null;
+            m_errorString = null;
+            m_messages.Reset();
+        }
+    }
+}
