@@ -1,6 +1,6 @@
 namespace CyborgMouse_V5
 {
-    using Pr0fileEditor_Forms;
+    using Pr0fileEditorForms;
     using System.Windows;
     using System.Windows.Controls;
 

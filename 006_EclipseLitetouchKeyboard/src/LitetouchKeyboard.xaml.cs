@@ -14,7 +14,7 @@ using Zalvazo.Interfaces;
 using Microsoft.Win32;
 using System.IO;
 using Zalvazo.CustomArgs;
-using Pr0fileEditor_Forms;
+using Pr0fileEditorForms;
 using Zalvazo.Branding;
 using Zalvazo.DeviceSeeds;
 using System.Windows.Markup;

@@ -1478,5 +1478,33 @@ namespace Pr0fileEditorForms {
                 return ResourceManager.GetString("ImportProgramming", global::System.Threading.Thread.CurrentThread.CurrentUICulture);
             }
         }
+        public static string lblPrecisionAim
+        {
+            get
+            {
+                return ResourceManager.GetString("lblPrecisionAim", global::System.Threading.Thread.CurrentThread.CurrentUICulture);
+            }
+        }
+        public static string btnResetToDefaults
+        {
+            get
+            {
+                return ResourceManager.GetString("btnResetToDefaults", global::System.Threading.Thread.CurrentThread.CurrentUICulture);
+            }
+        }
+        public static string btnApply
+        {
+            get
+            {
+                return ResourceManager.GetString("btnApply", global::System.Threading.Thread.CurrentThread.CurrentUICulture);
+            }
+        }
+        public static string lblDPISettings
+        {
+            get
+            {
+                return ResourceManager.GetString("lblDPISettings", global::System.Threading.Thread.CurrentThread.CurrentUICulture);
+            }
+        }
     }
 }
