@@ -150,6 +150,15 @@ namespace Zalvazo.Branding.BaseBrands.CyborgRAT
             }
         }
 
+        /// <summary>
+        /// Shows the battery gauge (wireless mice); false hides it and keeps its layout space.
+        /// </summary>
+        public bool UseBattery
+        {
+            get { return Battery.Visibility == System.Windows.Visibility.Visible; }
+            set { Battery.Visibility = value ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden; }
+        }
+
         public CyborgRat(String skinID)
         {
             InitializeComponent();
@@ -309,7 +318,7 @@ namespace Zalvazo.Branding.BaseBrands.CyborgRAT
                 home_ProductList.Visibility = System.Windows.Visibility.Hidden;
             }
 
-            LocalizationFlags.Columns = Language.SupportedLanguages().Count;
+            LocalizationFlags.Columns = Zalvazo.Localization.Language.SupportedLanguages().Count;
             Battery.IsEnabled = false;
 
             if (Seeds.Instance.PluggedInSeed != null)
