@@ -9,7 +9,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using AldeRia.Utils;
 using BraveRia.Schema.SD;
-using BrilaDex;
+using SaiPaint;
 
 namespace AldeRia
   {
@@ -208,7 +208,7 @@ namespace AldeRia
         if (m_bands.NChildren == 0)
           {
           // set default value (full range) if there is no band specified
-          this.SplitAtValue(100);
+          this.ClearAllBands();
           }
         else
           {

@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-using BrilaDex;
+using SaiPaint;
 
 namespace AldeRia {
 	/// <summary>

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using BraveRia;
 using BraveRia.Schema.SD;
 using AldeRia.Utils;
-using AldeRia.Metadata;
 
 namespace AldeRia.Impl
 {

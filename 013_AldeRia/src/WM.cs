@@ -1,0 +1,10 @@
+namespace AldeRia
+{
+    /// <summary>
+    /// Window message numbers.
+    /// </summary>
+    internal enum WM
+    {
+        ERASEBKGND = 0x0014,
+    }
+}
