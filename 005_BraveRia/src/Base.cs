@@ -185,6 +185,7 @@ namespace BraveRia
             Base clone = (Base)MemberwiseClone();
             clone.m_parent = null;
             clone.m_children = new List<Base>();
+            clone.ClearCopiedState();
             // Attributes go through a copy of the map, so the clone shares no attribute state.
             clone.SetAttributes(GetAttributes(PersistAttributes.Flag.WriteDefaults, false), null);
             clone.Parent = newParent;
@@ -193,6 +194,14 @@ namespace BraveRia
                 child.Clone(clone);
             }
             return clone;
+        }
+
+        /// <summary>
+        /// Called on a new clone: a node whose fields hold state that is not its attributes, such
+        /// as lists of other nodes, gives the clone its own empty state here
+        /// </summary>
+        protected virtual void ClearCopiedState()
+        {
         }
 
         /// <summary>

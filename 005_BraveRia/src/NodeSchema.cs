@@ -5,6 +5,11 @@ namespace BraveRia
     /// </summary>
     public class NodeSchema : ISchema, ICreateNodes
     {
+        static NodeSchema()
+        {
+            Schema.Schemas.Register();
+        }
+
         public IValidateNodes Validator
         {
             get

@@ -8,11 +8,12 @@ namespace Tests.BraveRia
 {
     public class Pr0fileTests
     {
-        const string Text = "[Profile Name='My Racing Profile' Version=3\r\n"
-            + "  [CommandList\r\n"
-            + "    [StringAction Value=<11 hello world Target=PC]]\r\n"
-            + "  [ControllerList\r\n"
-            + "    [Controller Note='it\\'s quoted' Path='C:\\my dir\\\\']]]";
+        // Tags the schema does not know, so every element is read as a Record.
+        const string Text = "[Document Name='My Racing Profile' Version=3\r\n"
+            + "  [Commands\r\n"
+            + "    [Text Value=<11 hello world Target=PC]]\r\n"
+            + "  [Devices\r\n"
+            + "    [Device Note='it\\'s quoted' Path='C:\\my dir\\\\']]]";
 
         static string Temp(string text)
         {
@@ -37,10 +38,10 @@ namespace Tests.BraveRia
         {
             Pr0file file = new Pr0file();
             Assert.True(file.Open(Temp(Text)));
-            Record action = (Record)file.Root.FindChildRecursive("StringAction");
+            Record action = (Record)file.Root.FindChildRecursive("Text");
             Assert.Equal("hello world", action.Attributes["Value"].String);
             Assert.True(action.Attributes["Value"].IsBlob);
-            Record controller = (Record)file.Root.FindChildRecursive("Controller");
+            Record controller = (Record)file.Root.FindChildRecursive("Device");
             Assert.Equal("it's quoted", controller.Attributes["Note"].String);
             Assert.Equal("C:\\my dir\\", controller.Attributes["Path"].String);
         }
@@ -49,7 +50,7 @@ namespace Tests.BraveRia
         public void MalformedFileFailsWithTheReadersErrorAndNoTree()
         {
             Pr0file file = new Pr0file();
-            Assert.False(file.Open(Temp("[Profile Name=x")));
+            Assert.False(file.Open(Temp("[Document Name=x")));
             Assert.Equal("Syntax error - attributes should end with '[' or ']'", file.ErrorString);
             Assert.Null(file.Root);
         }

@@ -73,11 +73,15 @@ namespace TorvavoFile
         }
 
         /// <summary>
-        /// Start an empty document
+        /// Start a document with a new profile
         /// </summary>
         public bool New()
         {
             Close();
+            BraveRia.Schema.SD.Profile profile = new BraveRia.Schema.SD.Profile(null);
+            // New profiles are written with version 3 of the schema.
+            profile.Version = 3;
+            m_root = profile;
             return true;
         }
 
