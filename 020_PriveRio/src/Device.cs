@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
 
-namespace PriveRio
+namespace Zalvazo.Devices
 {
 	/// <summary>
 	/// A class that represents a Zalvazo Device

@@ -8,7 +8,7 @@
 
 using System; // for Exception
 
-namespace PriveRio
+namespace Zalvazo.Devices
 {
 	//--------------------------------------------------------------------------
 	// Device exception
@@ -32,4 +32,4 @@ namespace PriveRio
 		/// </summary>
 		protected DeviceException(global::System.Runtime.Serialization.SerializationInfo info, global::System.Runtime.Serialization.StreamingContext ctxt) : base(info, ctxt)	{}
 	};	// class DeviceException
-}	// namespace PriveRio
+}	// namespace Zalvazo.Devices

@@ -5,9 +5,11 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading;
+using System.Windows.Forms;
 
 
-namespace PriveRio
+namespace Zalvazo.Devices
 {
 	public class DeviceChangeEventArgs : EventArgs
 	{
@@ -166,6 +168,44 @@ namespace PriveRio
 			}
 		}
 		/// <summary>
+		/// Start listening for device changes without a window of the caller's: a hidden window
+		/// on a thread of its own takes the notifications. The events are raised on that thread.
+		/// </summary>
+		public void StartListen()
+		{
+			if (m_listenThread != null)
+				return;
+			m_listening = true;
+			ManualResetEvent ready = new ManualResetEvent(false);
+			m_listenThread = new Thread(delegate()
+			{
+				ListenWindow window = new ListenWindow(this);
+				RegisterForChanges(window.Handle);
+				ready.Set();
+				while (m_listening)
+				{
+					Application.DoEvents();
+					Thread.Sleep(50);
+				}
+				UnregisterForChanges();
+				window.Dispose();
+			});
+			m_listenThread.IsBackground = true;
+			m_listenThread.Start();
+			ready.WaitOne();
+		}
+		/// <summary>
+		/// Stop listening for device changes
+		/// </summary>
+		public void StopListen()
+		{
+			if (m_listenThread == null)
+				return;
+			m_listening = false;
+			m_listenThread.Join();
+			m_listenThread = null;
+		}
+		/// <summary>
 		/// Forward window messages here. Arrivals are added at most once by link name, and removals
 		/// raise OnDeviceRemoved for a known link.
 		/// </summary>
@@ -256,5 +296,29 @@ namespace PriveRio
 		
 		private IntPtr m_notify;
 		private Guid m_guid;
+		private Thread m_listenThread;
+		private volatile bool m_listening;
+
+		/// <summary>
+		/// The hidden window of StartListen: it hands WM_DEVICECHANGE to the list.
+		/// </summary>
+		private sealed class ListenWindow : Control
+		{
+			private readonly DeviceList m_list;
+
+			public ListenWindow(DeviceList list)
+			{
+				m_list = list;
+			}
+
+			protected override void WndProc(ref Message m)
+			{
+				if (m.Msg == NativeConstants.WM_DEVICECHANGE)
+				{
+					m_list.WndProcHook(m.Msg, m.WParam.ToInt32(), m.LParam);
+				}
+				base.WndProc(ref m);
+			}
+		}
 	}
 }

@@ -1,4 +1,4 @@
-namespace PriveRio
+namespace Zalvazo.Devices
 {
 	/// <summary>
 	/// Values start at 1 and are stored as one byte.

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-namespace PriveRio
+namespace Zalvazo.Devices
 {
 	public class Helper
 	{

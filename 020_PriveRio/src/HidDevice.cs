@@ -1,6 +1,6 @@
 using System;
 
-namespace PriveRio
+namespace Zalvazo.Devices
 {
 	public class HidDevice : IDisposable
 	{

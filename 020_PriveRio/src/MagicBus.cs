@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
 
-namespace PriveRio
+namespace Zalvazo.Devices
 {
 	public class StringCommandEventArgs : EventArgs
 	{

@@ -3,7 +3,7 @@ using System.Text;
 using System.Runtime.InteropServices;
 using System.Threading;
 
-namespace PriveRio
+namespace Zalvazo.Devices
 {
 	/// <summary>
 	/// Runs one background thread per bus device that waits for string commands from the driver.

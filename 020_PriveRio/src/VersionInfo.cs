@@ -1,4 +1,4 @@
-namespace PriveRio
+namespace Zalvazo.Devices
 {
 	/// <summary>
 	/// Provides version information

@@ -3,7 +3,7 @@ using System;
 using System.Runtime.InteropServices;
 using Microsoft.Win32.SafeHandles;
 
-namespace Zalvazo.Hid
+namespace Zalvazo.Devices
 {
     /// <summary>
     /// Not CLS compliant because the public fields use unsigned types.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
-namespace Zalvazo.Hid
+namespace Zalvazo.Devices
 {
     [CLSCompliant(false)]
     public class HidControl
@@ -24,14 +24,14 @@ namespace Zalvazo.Hid
         private bool bLatched;          //US0451 v0.8 support
         private int iJitterFactor;      //how much jitter we think this control has
         private int iJitterCurrent;     //current jitter tally
-        private HidReadDevice m_parentReader; //parent hid reader
+        private HidDeviceReader m_parentReader; //parent hid reader
         private bool latchedButtonReleased; //US0451 v0.8
 
         #region buttons
         /// <summary>
         /// Construct a new Control based on Button data
         /// </summary>
-        public HidControl(uint id, ushort usage, HidApiDeclarations.HIDP_BUTTON_CAPS buttonCaps, HidReadDevice parent)
+        public HidControl(uint id, ushort usage, HidApiDeclarations.HIDP_BUTTON_CAPS buttonCaps, HidDeviceReader parent)
         {
             buttonCaps_ = buttonCaps;
             iId = id;
@@ -50,7 +50,7 @@ namespace Zalvazo.Hid
         /// Construct a new Control based on axis data
         /// </summary>
         /// <param name="jitterFactor">how magnotude of jitter for axis</param>
-        public HidControl(uint id, HidApiDeclarations.HIDP_VALUE_CAPS valueCaps, int jitterFactor, HidReadDevice parent)
+        public HidControl(uint id, HidApiDeclarations.HIDP_VALUE_CAPS valueCaps, int jitterFactor, HidDeviceReader parent)
         {
             InitializeAxis(id, valueCaps);
             iJitterFactor = jitterFactor;
@@ -59,7 +59,7 @@ namespace Zalvazo.Hid
         /// <summary>
         /// Construct as HidControl from CAPS data
         /// </summary>
-        public HidControl(uint id, HidApiDeclarations.HIDP_VALUE_CAPS valueCaps, HidReadDevice parent)
+        public HidControl(uint id, HidApiDeclarations.HIDP_VALUE_CAPS valueCaps, HidDeviceReader parent)
         {
             InitializeAxis(id, valueCaps);
             // Integer math: range 0..1023 gives 3069 / 100 = 30. A range under 34 gives 0, which
@@ -363,7 +363,7 @@ namespace Zalvazo.Hid
         /// </summary>
         public bool Latchable { get { return bLatchable; } }
 
-        public HidReadDevice ParentHidReader
+        public HidDeviceReader ParentHidReader
         {
             get { return m_parentReader; }
         }
