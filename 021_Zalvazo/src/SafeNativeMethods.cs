@@ -111,6 +111,11 @@ namespace Zalvazo
             CSIDL_RESOURCES = 0x0038,
             /// <summary>(Vista+)Localized version of CSIDL_RESOURCES</summary>
             CSIDL_RESOURCES_LOCALIZED = 0x0039,
+            /// <summary>Short names used by callers of Folders.GetFolder</summary>
+            Documents = CSIDL_PERSONAL,
+            Music = CSIDL_MYMUSIC,
+            Pictures = CSIDL_MYPICTURES,
+            Videos = CSIDL_MYVIDEO,
         }
         #endregion //Enums
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Windows;
 using Zalvazo.File;
 using BraveRia;
+using Schema = BraveRia.Schema;
 using Zalvazo.Exceptions;
 using Zalvazo.Interfaces;
 using Zalvazo.CustomArgs;
@@ -28,6 +29,12 @@ namespace Zalvazo.DeviceSeeds
             m_commandList = commandList;
         }
 
+        #endregion
+
+        #region Fields
+        private Schema.SD.Profile m_profile;
+        private Schema.SD.Controller m_controller;
+        private Schema.SD.CommandList m_commandList;
         #endregion
 
         #region Properties
@@ -809,10 +816,10 @@ namespace Zalvazo.DeviceSeeds
 
             private BraveRia.EnumNodesState AddAssignedSeedCommands2CommandList( BraveRia.Base node )
             {
-                // Command and control lists are not searched for band references.
+                // Command and control lists are no bands themselves; the walk goes on below them.
                 if ( node is Schema.SD.CommandList || node is Schema.SD.ControlList )
                 {
-                    return BraveRia.EnumNodesState.STOP;
+                    return BraveRia.EnumNodesState.SkipNode;
                 }
 
                 Schema.SD.Band band = node as Schema.SD.Band;
@@ -831,7 +838,7 @@ namespace Zalvazo.DeviceSeeds
                     }
                 }
 
-                return BraveRia.EnumNodesState.CONTINUE;
+                return BraveRia.EnumNodesState.Continue;
             }
 
             private Schema.SD.CommandList m_commandlist;

@@ -40,7 +40,7 @@ namespace Zalvazo.Helpers
             System.Drawing.Icon iconForFile = null;
             string iconResource = String.Empty;
             
-            if (!File.Exists(path))
+            if (!System.IO.File.Exists(path))
             {
                 return null;
             }
@@ -82,7 +82,7 @@ namespace Zalvazo.Helpers
                 {
                     //Get the file association key
                     string extension = Path.GetExtension(path);
-                    RegistryKey keyExt = Registry.ClassesRoot.OpenSubKey(extension, false);
+                    RegistryKey keyExt = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(extension, false);
                     if (keyExt != null)
                     {
                         //Get the default value of the file association key - this provides the path to 
@@ -93,7 +93,7 @@ namespace Zalvazo.Helpers
                             keyExt.Close();
 
                             //Open the registry key to get the name of the icon resource
-                            keyExt = Registry.ClassesRoot.OpenSubKey(key + "\\DefaultIcon", false);
+                            keyExt = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(key + "\\DefaultIcon", false);
                             if (keyExt != null)
                             {
                                 iconResource = keyExt.GetValue("") as string;
@@ -112,7 +112,7 @@ namespace Zalvazo.Helpers
                             {
                                 // we could not find a icon in the registry for the extension
                                 // try getting an icon from the actual exe.
-                                keyExt = Registry.ClassesRoot.OpenSubKey(key + "\\shell\\open\\command", false);
+                                keyExt = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(key + "\\shell\\open\\command", false);
                                 if (keyExt != null)
                                 {
                                     iconResource = keyExt.GetValue("") as string;
@@ -128,7 +128,7 @@ namespace Zalvazo.Helpers
                                         }
 
                                         string exePath = Path.GetDirectoryName(iconResource) + "\\" + Path.GetFileNameWithoutExtension(iconResource) + exeExt;
-                                        if (File.Exists(exePath))
+                                        if (System.IO.File.Exists(exePath))
                                         {
                                             iconForFile = SafeNativeMethods.GetFileIcon(exePath);
                                         }

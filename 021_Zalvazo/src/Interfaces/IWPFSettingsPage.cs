@@ -7,6 +7,6 @@ namespace Zalvazo.Interfaces
     {
         void ApplyLocalisationStrings();
         void Uninitialize();
-        bool IsEnabled { get; set; }
+        bool IsEnabled { set; }
     }
 }

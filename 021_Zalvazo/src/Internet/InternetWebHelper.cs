@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.IO;
 using System.Text;
+using Zalvazo.Singletons;
 
 namespace Zalvazo.Internet
 {

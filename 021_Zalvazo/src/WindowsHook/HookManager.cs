@@ -31,7 +31,8 @@ namespace Zalvazo.WindowsHook
         ForegroundIdle = 11,
         CallWndProcRet = 12,
         KeyboardLowLevel = 13,
-        MouseLowLevel = 14
+        MouseLowLevel = 14,
+        WH_MOUSE_LL = MouseLowLevel
     }
 
     /// <summary>
@@ -47,6 +48,24 @@ namespace Zalvazo.WindowsHook
         /// <summary>
         /// The hook will be a system-level hook
         /// </summary>
-        Global = 1
+        Global = 1,
+
+        /// <summary>
+        /// The system-level hook under the name the test window uses
+        /// </summary>
+        GLOBAL_INC_SYSTEM = Global
+    }
+
+    /// <summary>
+    /// Mouse messages passed as wParam to a low-level mouse hook
+    /// </summary>
+    public static class HookEvents
+    {
+        public const uint WM_LBUTTONDOWN = 0x0201;
+        public const uint WM_LBUTTONUP = 0x0202;
+        public const uint WM_RBUTTONDOWN = 0x0204;
+        public const uint WM_RBUTTONUP = 0x0205;
+        public const uint WM_MBUTTONDOWN = 0x0207;
+        public const uint WM_MBUTTONUP = 0x0208;
     }
 }
