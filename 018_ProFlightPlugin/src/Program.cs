@@ -123,7 +123,7 @@ namespace ProFlightPlugin
 
                     // Worker blocks on this thread until its stop flag is set, so the steps after
                     // it only run at shutdown.
-                    SimConnectFlightPlugin.Instance().Worker();
+                    m_Plugin.Worker();
 
                     Devices.StopListen();
                     // Runs after listening stops, so a panel arriving during shutdown cannot be
@@ -213,7 +213,7 @@ namespace ProFlightPlugin
 
             EventLogger.Instance().Write("-help : Prints this help message");
             EventLogger.Instance().Write("-install, -i : Locates the exe.xml and adds the path to this executable into the start up for FlightSim");
-            EventLogger.Instance().Write("-uninstall, -u : Locates the exe.xml and adds the path to this executable into the start up for FlightSim");
+            EventLogger.Instance().Write("-uninstall, -u : Locates the exe.xml and removes the path to this executable from the start up for FlightSim");
             EventLogger.Instance().Write("-log, -l : Creates a log file and begins logging to this file");
             EventLogger.Instance().Write("no arguments are needed to run the application, however the application will shutdown if FlightSim is not running");
         }

@@ -17,7 +17,7 @@ namespace ProFlightPlugin.BipDev {
         byte[] m_packet;
         Dictionary<EventCode, List<BipLensData>> m_LegendLayout;
         int m_Brightness;
-        bool m_Disconnected = true;
+        bool m_Disconnected = false;
         bool m_ElectricalFailure;
 
         public BipController(BipDevice bip, BipProgramming prog, BipManager bipMan) {
@@ -83,8 +83,7 @@ namespace ProFlightPlugin.BipDev {
 
         private void Disconnected(SimEvent e) {
             if (e.Code == EventCode.Disconnected) {
-                // m_Disconnected holds the inverse of the event state; a change from disconnected
-                // to connected triggers a refresh.
+                // A change from disconnected to connected triggers a refresh.
                 if (m_Disconnected && !e.State) {
                     EventProcessor.Instance().RefreshEvents();
                 }
@@ -96,7 +95,7 @@ namespace ProFlightPlugin.BipDev {
                     }
                     m_Bip.SendColourData(m_packet);
                 }
-                m_Disconnected = !e.State;
+                m_Disconnected = e.State;
             }
         }
 

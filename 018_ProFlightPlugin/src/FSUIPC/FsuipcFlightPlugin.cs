@@ -252,6 +252,8 @@ namespace ProFlightPlugin.FSUIPC
             bool result = m_Fsuipc.FSUIPC_Open(dwFSReq, ref dwResult);
 
             EventLogger.Instance().Write("Open() Result = " + result);
+            if (result)
+                ChangeState(FlightSimConnectedState.Instance());
 
             return result;
         }

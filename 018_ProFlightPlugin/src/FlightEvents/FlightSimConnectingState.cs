@@ -32,7 +32,7 @@ namespace ProFlightPlugin.FlightEvents
             }
             else
             {
-                ProFlightPlugin.MSSimConnect.SimConnectFlightPlugin.Instance().ChangeState(FlightSimRecoveryState.Instance());
+                this.m_Context.ChangeState(FlightSimRecoveryState.Instance());
             }
             // m_Result is never changed here, so -1 is always passed on.
             this.m_Context.TranslateResultCode(this.m_Result);

@@ -2,7 +2,6 @@ namespace ProFlightPlugin.MSSimConnect
 {
     using System.Collections.Generic;
     using Microsoft.FlightSimulator.SimConnect;
-    using SimConnectFlightPlugin = ProFlightPlugin.MSSimConnect.SimConnectFlightPlugin;
 
     internal class SimConnectCockpitProcessor : SubSystemProcessor
     {
