@@ -27,9 +27,7 @@ namespace ProFlightPlugin {
             return m_Instance;
         }
         public void RaiseEvent(SimEvent e) {
-            // SubscriberList is enumerated directly, so a subscriber that changes the list during
-            // a raise makes the foreach throw.
-            foreach (var subscriber in SubscriberList) {
+            foreach (var subscriber in SubscriberList.ToArray()) {
                 subscriber(e);
             }
         }

@@ -88,7 +88,7 @@ namespace ProFlightPlugin.FlightEvents
         {
             EventLogger.Instance().Write("Refreshing Events");
 
-            foreach (EventCode code in m_PlaneState)
+            foreach (EventCode code in m_PlaneState.ToArray())
             {
                 SimEvent e = new SimEvent();
                 e.Code = code;
