@@ -722,7 +722,7 @@ namespace RotationalView
 		/// tracking for the active sections of the current page.
 		/// </summary>
 		private void View_MouseMove(object sender, MouseEventArgs e) {
-			if(TorvavoInplaceEdit.InplaceEditManager.Instance.Active) { return; }
+			if(SaiInplaceEdit.InplaceEditManager.Instance.Active) { return; }
 
 			if(m_dragging) {
 				// The horizontal movement accumulates across events, and only whole multiples of
@@ -796,7 +796,7 @@ namespace RotationalView
 		private void View_MouseDown(object sender, MouseEventArgs e) {
 			// Any open in-place editor is committed and closed before the click is handled,
 			// because MouseMove ignores all input while one is active.
-			if(TorvavoInplaceEdit.InplaceEditManager.Instance.Active) { TorvavoInplaceEdit.InplaceEditManager.Instance.Close(true); }
+			if(SaiInplaceEdit.InplaceEditManager.Instance.Active) { SaiInplaceEdit.InplaceEditManager.Instance.Close(true); }
 			if(e.Button == MouseButtons.Middle || e.Button == MouseButtons.Right) {
 				if(m_allowFreeRotate) {
 					// Starting a drag clears the hovered section so its popup does not stay drawn

@@ -128,6 +128,7 @@ namespace Zalvazo.CustomArgs
     public class ContactUsArgs : EventArgs
     {
         private string m_url;
+        public ContactUsArgs() { }
         public ContactUsArgs(string url) { m_url = url; }
         public string url { get { return m_url; } }
     }
