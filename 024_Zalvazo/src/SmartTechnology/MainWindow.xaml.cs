@@ -148,14 +148,9 @@ namespace SmartTechnology
         }
         private void ProfileEditor_Initialized(object sender, EventArgs e)
         {
-            // allow no controller hardware - useful for testing 
-            if (!String.IsNullOrEmpty(m_controllerOverride))
-            {
-                // With an override none of the seed, device or HID handlers are registered, so
-                // plugging or removing hardware will not change the view.
-                LoadControllerDLL(m_controllerOverride);
-            }
-            else
+            // With an override none of the seed, device or HID handlers are registered, so
+            // plugging or removing hardware will not change the view.
+            if (String.IsNullOrEmpty(m_controllerOverride))
             {
                 // subscribe to seed change event
                 EventsInstance.Events.SeedChanged.Register(new Zalvazo.Interfaces.Handler<SeedChangedArgs>(Handler_SeedChanged));
@@ -188,6 +183,10 @@ namespace SmartTechnology
             // for some reason a handle is being created for profileDocument, and because of this we will have 2 routed profile events subscribed from the same control, leak like hell?
             // switch it so only this one creates the handle
             m_mainForm.CreateControl();
+
+            // allow no controller hardware - useful for testing; needs m_mainForm's document
+            if (!String.IsNullOrEmpty(m_controllerOverride))
+                LoadControllerDLL(m_controllerOverride);
         }
 
         /// <summary>
@@ -624,7 +623,7 @@ namespace SmartTechnology
         {
             IProfileDevice device = null;
             string file = Filenames.MakeDeviceDLLFilename(balias);
-            string dfault = Filenames.MakeDeviceDLLFilename("default");
+            string dfault = Filenames.MakeDeviceDLLFilename("Default");
 
             // Falls back to the "default" device library when the balias-specific file is missing
             // or yields no IProfileDevice.
