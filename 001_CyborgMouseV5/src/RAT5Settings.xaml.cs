@@ -5,7 +5,6 @@ namespace CyborgMouse_V5 {
     using Zalvazo.Helpers;
     using Zalvazo.Interfaces;
     using Zalvazo.ProfileEvents;
-    using Zalvazo.QSButton;
 
     using Zalvazo.WPF_ControlLib;
 

@@ -8,9 +8,7 @@ using System.Runtime.InteropServices;
 using Zalvazo.Interfaces;
 using Zalvazo.WPF_ControlLib;
 using Zalvazo.CustomArgs;
-using Zalvazo.Properties;
 using System.Threading;
-using Zalvazo.Controls;
 using System.Windows.Controls.Primitives;
 
 using Microsoft.Win32;

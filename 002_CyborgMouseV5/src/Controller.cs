@@ -10,12 +10,10 @@ using System.Windows.Controls;
 using Zalvazo.Devices;
 using Zalvazo.Helpers;
 using Zalvazo.Interfaces;
-using Zalvazo.AlternativeTitles;
 using Zalvazo.Branding.BaseBrands;
 using Zalvazo.Branding.BaseBrands.CyborgRAT;
 using Zalvazo.Branding.OtherBrands;
 using Zalvazo.Alias;
-using IxraDex.DeviceProperties;
 
 namespace CyborgMouse_V5
 {

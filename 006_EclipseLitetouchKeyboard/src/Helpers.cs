@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Zalvazo.DeviceSeeds;
-using Zalvazo.Com;
 using Zalvazo.CustomArgs;
 using Zalvazo.Interfaces;
 using BraveRia;

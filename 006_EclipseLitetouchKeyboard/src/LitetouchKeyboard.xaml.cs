@@ -43,7 +43,7 @@ namespace Eclipse_Litetouch_Keyboard
 
         private IProfileEvents m_profileEvents;
 
-        private Controller m_controller;
+        private BraveRia.Schema.SD.Controller m_controller;
         private ControlList m_controlList;
         private Profile _profile;
         private CommandList m_commandList;
@@ -256,7 +256,7 @@ namespace Eclipse_Litetouch_Keyboard
             LocalizationFlags.FlagListUpdated += new EventHandler(FlagsUpdated);
         }
 
-        public void Initialize(Controller Controller, Profile Profile)
+        public void Initialize(BraveRia.Schema.SD.Controller Controller, Profile Profile)
         {
             m_controlList = Controller.FindChildRecursive(ControlList.StaticTag) as ControlList;
             m_controller = Controller;

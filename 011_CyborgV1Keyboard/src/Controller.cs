@@ -46,7 +46,7 @@ namespace Cyborg_V1_Keyboard {
                 viewEnumNamespace = Namespace + "." + defaultSkinID;
             }
             else {
-                // Forms the skin's resource namespace, e.g. "a3acac5d-573c-412e_b7fe-42b1ee5437c2"
+                // Forms the skin's resource namespace, e.g. "a3acac5d-573c-412e-b7fe-42b1ee5437c2"
                 // becomes "Cyborg_V1_Keyboard._a3acac5d_573c_412e_b7fe_42b1ee5437c2".
                 viewEnumNamespace = Namespace + "._"
                     + skinID.Replace('-', '_');
@@ -70,7 +70,7 @@ namespace Cyborg_V1_Keyboard {
                 // This switches on the raw skinID, not the converted namespace. Both branches set
                 // the same color, so every skin gets this background.
                 switch (skinGuid) {
-                    case "a3acac5d-573c-412e_b7fe-42b1ee5437c2":
+                    case "a3acac5d-573c-412e-b7fe-42b1ee5437c2":
                         view.BackColor = System.Drawing.Color.FromArgb(0, 41, 73);
                         break;
                     default:
@@ -95,7 +95,7 @@ namespace Cyborg_V1_Keyboard {
             // Only this exact ID gives the V.1 name; any other value, including null or empty,
             // gives the V.5 name.
             switch (skinID) {
-                case "a3acac5d-573c-412e_b7fe-42b1ee5437c2":
+                case "a3acac5d-573c-412e-b7fe-42b1ee5437c2":
                     name = "Cyborg V.1 Keyboard";
                     break;
                 default:
@@ -112,7 +112,7 @@ namespace Cyborg_V1_Keyboard {
             // Null or unknown IDs take the default branch and load the V.5 image from the default
             // skin's namespace.
             switch (skinID) {
-                case "a3acac5d-573c-412e_b7fe-42b1ee5437c2":
+                case "a3acac5d-573c-412e-b7fe-42b1ee5437c2":
                     viewEnumNamespace = Namespace + "._" + skinID.Replace('-', '_');
                     bitmapStream = Zalvazo.Helpers.GeneralHelpers.OpenAssemblyStream(viewEnumNamespace
                         + ".cyb_v1Keyboard.png", Assembly.GetExecutingAssembly());

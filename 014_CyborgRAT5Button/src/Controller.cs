@@ -9,7 +9,6 @@ using Devices = Zalvazo.Devices;
 using Interfaces = Zalvazo.Interfaces;
 using Events = Zalvazo.ProfileEvents;
 using Zalvazo.Branding.BaseBrands.CyborgRAT;
-using Zalvazo.Branding.Brands;
 using System.Drawing;
 using System.Net.NetworkInformation;
 using Zalvazo.Helpers;

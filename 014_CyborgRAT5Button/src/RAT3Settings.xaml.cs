@@ -10,7 +10,6 @@ using Zalvazo.CustomArgs;
 using Zalvazo.Interfaces;
 using Zalvazo.ProfileEvents;
 using Pr0fileEditorForms;
-using Zalvazo.General;
 
 
 
