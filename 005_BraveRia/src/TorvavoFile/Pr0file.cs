@@ -116,6 +116,35 @@ namespace TorvavoFile
         }
 
         /// <summary>
+        /// Print the document's text on the default printer, as many pages as it takes
+        /// </summary>
+        public void Print(Control control)
+        {
+            MemoryStream text = new MemoryStream();
+            using (StreamWriter sw = new StreamWriter(text))
+            {
+                new WritePr0().Write(m_root, sw);
+            }
+            string[] lines = System.Text.Encoding.UTF8.GetString(text.ToArray()).Split('\n');
+            int next = 0;
+            using (System.Drawing.Font font = new System.Drawing.Font(System.Drawing.FontFamily.GenericMonospace, 9f))
+            using (System.Drawing.Printing.PrintDocument document = new System.Drawing.Printing.PrintDocument())
+            {
+                document.PrintPage += delegate(object sender, System.Drawing.Printing.PrintPageEventArgs e)
+                {
+                    float y = e.MarginBounds.Top;
+                    for (; next < lines.Length && y + font.GetHeight(e.Graphics) <= e.MarginBounds.Bottom; next++)
+                    {
+                        e.Graphics.DrawString(lines[next].TrimEnd('\r'), font, System.Drawing.Brushes.Black, e.MarginBounds.Left, y);
+                        y += font.GetHeight(e.Graphics);
+                    }
+                    e.HasMorePages = next < lines.Length;
+                };
+                document.Print();
+            }
+        }
+
+        /// <summary>
         /// Drop the document
         /// </summary>
         public void Close()

@@ -8,6 +8,7 @@ using Zalvazo.ProfileEvents;
 using Zalvazo.DeviceSeeds;
 using Zalvazo.CustomArgs;
 using Zalvazo.Exceptions;
+using Zalvazo.MessageBox;
 using Zalvazo.Interfaces;
 using SaiDoc;
 using SaiInplaceEdit;
@@ -365,7 +366,7 @@ namespace Zalvazo.ProfileEditor_Control
 						Pr0fileEditorForms.Localize.NoSeeds_Error, 
 						Pr0fileEditorForms.Localize.NoSeeds, 
 						MessageBoxButtons.OK, MessageBoxIcon.Error, 
-						MessageBoxDefaultButton.Button2);
+						MessageBoxDefaultButton.Button2, 0);
                     return;
                 }
             }
@@ -867,7 +868,7 @@ namespace Zalvazo.ProfileEditor_Control
             if (DocFileOps.Save(docProfile))
             {
                 // We need to check the title still has a path!
-                if (!String.IsNullOrEmpty(docProfile.Doc.Title.Path) && File.Exists(docProfile.Doc.Title.Path))
+                if (!String.IsNullOrEmpty(docProfile.Doc.Title.Path) && System.IO.File.Exists(docProfile.Doc.Title.Path))
                 {
                     // Release the mouse capture before applying the profile
                     this.Capture = false;
@@ -957,7 +958,7 @@ namespace Zalvazo.ProfileEditor_Control
             docProfile.Doc.File.Save(tempPath);
 
             // Check if file exists
-            if (File.Exists(tempPath))
+            if (System.IO.File.Exists(tempPath))
             {
                 // Get old profile
                 string oldProfile = m_showingDevice.Profile;
@@ -979,7 +980,7 @@ namespace Zalvazo.ProfileEditor_Control
                     m_showingDevice.Profile = oldProfile;
 
                 // Kill it off
-                File.Delete(tempPath);
+                System.IO.File.Delete(tempPath);
 
                 // Restore the old values
                 docProfile.Doc.Title.Path = oldPath;

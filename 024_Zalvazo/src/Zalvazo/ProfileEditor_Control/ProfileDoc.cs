@@ -10,7 +10,7 @@ using BraveRia;
 using BraveRia.Schema;
 using BraveRia.Schema.SD;
 using SaiDoc;
-using Zalvazo.SD;
+using Zalvazo.MessageBox;
 using Zalvazo.DeviceSeeds;
 using Zalvazo.File;
 using SaiInplaceEdit;
@@ -327,7 +327,7 @@ namespace Zalvazo.ProfileEditor_Control
                         commandLineProfile = commandLine;
 
                     // Just make sure that a file exists there.
-                    if (commandLineProfile != null && !File.Exists(commandLineProfile) )
+                    if (commandLineProfile != null && !System.IO.File.Exists(commandLineProfile) )
                         commandLineProfile = null;
                 }
             }

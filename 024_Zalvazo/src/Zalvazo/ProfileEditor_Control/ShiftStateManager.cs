@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using Zalvazo.Interfaces;
 using Zalvazo.CustomArgs;
-using Zalvazo.ProfileEditor;
 using Zalvazo.Devices;
 using BraveRia.Schema.SD;
 
