@@ -20,13 +20,15 @@ using Zalvazo.ProfileEvents;
 namespace Tests.Views
 {
 	/// <summary>
-	/// RotationalView loaded as the mouse controllers load it, from the layout they ship (this
-	/// assembly embeds it under the controller's resource names), shown in a form under Xvfb.
+	/// RotationalView loaded as the editor loads it, through the mouse controller plug-in and the
+	/// layout it ships, shown in a form under Xvfb.
 	/// </summary>
 	public class RotationalViewTests
 	{
 		const string Layout = "CyborgMouse_V5._ad4560db_1749_405c_a571_b09790fd7fc4.Rotational";
 		const uint LeftButton = 0x00090001;
+		static readonly Assembly Mice = Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(typeof(RotationalViewTests).Assembly.Location),
+			"../../out/Controllers/9a8d7d69_c59d_41c9_9633_41ac8430f8ac.dll"));
 
 		/// <summary>
 		/// The seed's profile with a command list and a second shift, as the editor's document
@@ -124,7 +126,7 @@ namespace Tests.Views
 
 		static IProfileView Load()
 		{
-			return ViewHelpers.GetInitializedView("RotationalView.dll", Layout);
+			return ((IProfileDevice)Activator.CreateInstance(Mice.GetType("CyborgMouse_V5.Controller"))).Views(null)[0];
 		}
 
 		[Fact]
@@ -192,7 +194,7 @@ namespace Tests.Views
 		/// </summary>
 		sealed class EditedLayout : IGetStreamData
 		{
-			IGetStreamData m_layout = new ViewInterface(typeof(EditedLayout).Assembly, Layout);
+			IGetStreamData m_layout = new ViewInterface(Mice, Layout);
 			string m_from, m_to;
 
 			public EditedLayout(string from, string to) { m_from = from; m_to = to; }
