@@ -27,6 +27,7 @@ namespace Tests.Core
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "pad.dev"), "vid=06A3\npid=0C50\nname=PS1000 Dual Analog Pad\n"
                 + "interfaces={" + TorontoDevice.InterfaceGuid + "}\nalias=5df93ed5-f922-46be-9b05-beca5d2d333c\nbalias=" + Pad + "\n");
+            string devices = Environment.GetEnvironmentVariable("ZALVAZO_DEVICES");
             Environment.SetEnvironmentVariable("ZALVAZO_DEVICES", folder);
 
             ProfileEventsClass events = new ProfileEventsClass();
@@ -48,6 +49,7 @@ namespace Tests.Core
             seeds.SetInitialSeed();
             Assert.Equal(Pad, seeds.CurBalias);
             Assert.Equal(new[] { names[0], "PS1000 Dual Analog Pad" }, changed.ConvertAll(s => s.ToString()).ToArray());
+            Environment.SetEnvironmentVariable("ZALVAZO_DEVICES", devices);
             Directory.Delete(folder, true);
         }
 
