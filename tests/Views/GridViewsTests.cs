@@ -10,9 +10,11 @@ using BraveRia;
 using BraveRia.Schema.SD;
 using TorvavoFile;
 using Xunit;
+using Zalvazo.DeviceSeeds;
 using Zalvazo.Exceptions;
 using Zalvazo.Helpers;
 using Zalvazo.Interfaces;
+using Zalvazo.ProfileEditor_Control;
 using Zalvazo.ProfileEvents;
 
 namespace Tests.Views
@@ -121,6 +123,54 @@ namespace Tests.Views
 				Assert.Equal("Fire", command.Name);
 				Assert.Equal("Fire", cell.Text);
 				view.Close();
+			}
+		}
+
+		/// <summary>
+		/// The editor control hosted in a form, the pad's seed selected and its plug-in shown as the
+		/// main window does it.
+		/// </summary>
+		static MainForm ShowPads(Form form)
+		{
+			Directory.CreateDirectory(Zalvazo.Folders.Controllers);
+			File.Copy(Path.Combine(Path.GetDirectoryName(typeof(GridViewsTests).Assembly.Location), "../../out/Controllers/3bddb53d_2de3_42c3_9ebf_c599834f5ba5.dll"), Zalvazo.Folders.Controllers + "3bddb53d_2de3_42c3_9ebf_c599834f5ba5.dll", true);
+			EventsInstance.Events = new ProfileEventsClass();
+			MainForm editor = new MainForm();
+			editor.InitEvents((ProfileEventsClass)EventsInstance.Events);
+			form.ClientSize = new Size(800, 600);
+			form.Controls.Add(editor);
+			form.Show();
+			Application.DoEvents();
+			Guid pads = new Guid("3bddb53d-2de3-42c3-9ebf-c599834f5ba5");
+			foreach (Seed seed in Seeds.Instance) if (seed.Guid == pads) Seeds.Instance.CurSeed = seed;
+			editor.ViewsVisible = true;
+			editor.ShowController(pads, new Guid("14f77a73-1e44-4cd4-86f3-4aabd1db018a"));
+			return editor;
+		}
+
+		static IProfileView Shown(MainForm editor)
+		{
+			ToolStripContainer container = editor.Controls.OfType<ToolStripContainer>().Single();
+			return container.ContentPanel.Controls.OfType<IProfileView>().Single(v => v.Visible);
+		}
+
+		[Fact]
+		public void TheViewsButtonSwitchesThePadsViewsAndTheLastOneShownComesBackAfterARestart()
+		{
+			File.Delete(Zalvazo.Folders.Profile + "/ViewsStatus.xml");	// no view remembered yet
+			using (Form form = new Form())
+			{
+				MainForm editor = ShowPads(form);
+				ToolStripItem views = editor.Controls.OfType<ToolStripContainer>().Single().TopToolStripPanel.Controls.OfType<ToolStrip>().Single().Items[4];
+				Assert.True(views.Available);
+				Assert.Equal("BmpView", Shown(editor).Id);
+				views.PerformClick();
+				Assert.Equal("GridPlusView", Shown(editor).Id);
+				Assert.True(editor.AskForClose());
+			}
+			using (Form form = new Form())
+			{
+				Assert.Equal("GridPlusView", Shown(ShowPads(form)).Id);
 			}
 		}
 	}
