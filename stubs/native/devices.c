@@ -13,7 +13,8 @@
  *   alias, balias, driver, profile, cplmode, battery      the Toronto driver's values
  *   dpiN.x, dpiN.y, dpimode, precision.x, precision.y    the mouse's DPI values (N = mode 1-4)
  *   default.<key>     factory value of <key> (Reset); commit copies <key> to saved.<key>
- *   buttons           number of buttons (usage page 9, usages 1..n)
+ *   buttons           number of buttons; button N has usage firstbutton + N - 1 on page buttonpage
+ *   buttonpage, firstbutton   hex, 9 and 1 unless given
  *   values            the axes: usage:min:max ... (usage page 1, usage in hex, e.g. 30:0:255)
  *   button.N, value.UU    the current input state, read by ReadFile as HID input reports
  *   feature.RR        the last feature report RR sent (hex bytes), e.g. a BIP's lens colours
@@ -507,7 +508,7 @@ int DeviceIoControl(void *h, uint32_t code, unsigned char *in, int insize, unsig
 
 /* ---- the HID side: report descriptor, input reports ---- */
 
-typedef struct { int nbuttons, nvalues, reportlen; uint16_t usage[MAXVALUES]; int32_t min[MAXVALUES], max[MAXVALUES]; } preparsed;
+typedef struct { int nbuttons, nvalues, reportlen; uint16_t page, first, usage[MAXVALUES]; int32_t min[MAXVALUES], max[MAXVALUES]; } preparsed;
 
 static void describe(devfile *d, preparsed *p)
 {
@@ -515,6 +516,8 @@ static void describe(devfile *d, preparsed *p)
 	char *tok, buf[512];
 	memset(p, 0, sizeof *p);
 	p->nbuttons = get(d, "buttons") ? atoi(get(d, "buttons")) : 0;
+	p->page = strtoul(get(d, "buttonpage") ? get(d, "buttonpage") : "9", NULL, 16);
+	p->first = strtoul(get(d, "firstbutton") ? get(d, "firstbutton") : "1", NULL, 16);
 	snprintf(buf, sizeof buf, "%s", v ? v : "");
 	for (tok = strtok(buf, " ,"); tok && p->nvalues < MAXVALUES; tok = strtok(NULL, " ,")) {
 		unsigned int usage;
@@ -681,11 +684,11 @@ int HidP_GetSpecificButtonCaps(int type, short page, short link, short usage, un
 	if (*length < 1)
 		return HIDP_STATUS_BUFFER_TOO_SMALL;
 	memset(caps, 0, 72);
-	*(uint16_t *)caps = 9;
+	*(uint16_t *)caps = p->page;
 	caps[12] = 1;                                   /* IsRange */
 	caps[15] = 1;                                   /* IsAbsolute */
-	*(uint16_t *)(caps + 56) = 1;                   /* UsageMin */
-	*(uint16_t *)(caps + 58) = p->nbuttons;         /* UsageMax */
+	*(uint16_t *)(caps + 56) = p->first;                    /* UsageMin */
+	*(uint16_t *)(caps + 58) = p->first + p->nbuttons - 1; /* UsageMax */
 	*(uint16_t *)(caps + 70) = p->nbuttons - 1;     /* DataIndexMax */
 	*length = 1;
 	return HIDP_STATUS_SUCCESS;
@@ -722,19 +725,19 @@ int HidP_GetSpecificValueCaps(int type, short page, short link, short usage, uns
 
 int HidP_MaxUsageListLength(int type, uint16_t page, preparsed *p)
 {
-	return (page == 9 || page == 0) ? p->nbuttons : 0;
+	return (page == p->page || page == 0) ? p->nbuttons : 0;
 }
 
 int HidP_GetUsages(int type, uint16_t page, short link, uint16_t *list, int32_t *length, preparsed *p,
 				   unsigned char *r, int32_t reportlen)
 {
 	int i, n = 0;
-	for (i = 0; i < p->nbuttons && 1 + i / 8 < reportlen; i++) {
+	for (i = 0; page == p->page && i < p->nbuttons && 1 + i / 8 < reportlen; i++) {
 		if (!(r[1 + i / 8] & (1 << (i % 8))))
 			continue;
 		if (n == *length)
 			return HIDP_STATUS_BUFFER_TOO_SMALL;
-		list[n++] = i + 1;
+		list[n++] = p->first + i;
 	}
 	*length = n;
 	return HIDP_STATUS_SUCCESS;
