@@ -115,6 +115,7 @@ namespace ProfileViews
 
 				Label name = new Label();
 				name.Text = c.Name;
+				name.BackColor = SystemColors.Window;
 				name.Bounds = new Rectangle(x, y, 120, RowHeight - 4);
 				Label cell = new Label();
 				cell.Tag = hid;
