@@ -105,5 +105,13 @@ namespace Tests.Core
                 Thread.CurrentThread.CurrentUICulture = before;
             }
         }
+
+        [Fact]
+        public void AViewDllLoadsFromTheProgramFolderAndAMissingOneGivesNull()
+        {
+            EventsInstance.Events = new ProfileEventsClass();
+            Assert.NotNull(ViewHelpers.GetInitializedView("RotationalView.dll", null, null, null));
+            Assert.Null(ViewHelpers.GetInitializedView("NoSuchView.dll", null, null, null));
+        }
     }
 }
