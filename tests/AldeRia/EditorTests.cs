@@ -64,6 +64,16 @@ namespace Tests.AldeRia
             timer.Dispose();
         }
 
+        /// <summary>
+        /// The caret threads run while their control is visible and invalidate it from their own
+        /// thread; they are let end before the form is disposed.
+        /// </summary>
+        static void Hide(Form form)
+        {
+            form.Hide();
+            System.Threading.Thread.Sleep(400);
+        }
+
         static CommandList Commands(params string[] names)
         {
             CommandList list = CommandList.CreateNode(null);
@@ -121,6 +131,39 @@ namespace Tests.AldeRia
                 Expect(press.GetChild(3), Event.EnumDeviceType.Mouse, 1, 9, 0, 250);
                 Expect(press.GetChild(4), Event.EnumDeviceType.Consumer, 0xCD, 0x0C, 1, 250);
                 Assert.Equal(3, command.NChildren);
+                Hide(dialog);
+            }
+        }
+
+        [Fact]
+        public void InPlaceEditorKeepsASimpleCommand()
+        {
+            using (Form form = new Form())
+            {
+                ActionCommandEditor editor = new ActionCommandEditor();
+                form.Controls.Add(editor);
+                form.Show();
+                editor.Command = CommandAction.CreateNode(null);
+                Control block = Find(editor, "m_block");
+                block.Focus();
+                Application.DoEvents();
+                keybd_event(0x11, 0x1D, 0, UIntPtr.Zero);      // Ctrl down
+                keybd_event(0x43, 0x2E, 0, UIntPtr.Zero);      // C down
+                keybd_event(0x43, 0x2E, 2, UIntPtr.Zero);
+                keybd_event(0x11, 0x1D, 2, UIntPtr.Zero);
+                CommandAction command = editor.Command;
+                Assert.True(global::Zalvazo.ProfileControl.CommandOperations.IsSimpleCommand(command));
+                ActionBlock press = (ActionBlock)command.GetChild(0);
+                ActionBlock release = (ActionBlock)command.GetChild(1);
+                Assert.Equal(ActionBlock.EnumBlockType.KeyRelease, release.BlockType);
+                Expect(press.GetChild(0), Event.EnumDeviceType.Keyboard, 224, 7, 1, 0);
+                Expect(press.GetChild(1), Event.EnumDeviceType.Keyboard, 6, 7, 1, 0);
+                Expect(release.GetChild(0), Event.EnumDeviceType.Keyboard, 6, 7, 0, 0);
+                Expect(release.GetChild(1), Event.EnumDeviceType.Keyboard, 224, 7, 0, 0);
+                using (Bitmap bitmap = new Bitmap(200, 40))
+                using (Graphics graphics = Graphics.FromImage(bitmap))
+                    ActionCommandEditor.DrawData(graphics, new Rectangle(0, 0, 200, 40), 40, command, null);
+                Hide(form);
             }
         }
 
@@ -152,6 +195,7 @@ namespace Tests.AldeRia
                 Assert.Equal(((Command)commands.GetChild(1)).Guid, ((Cycle)command.GetChild(0)).Command);
                 Assert.Equal(Guid.Empty, ((Cycle)command.GetChild(1)).Command);
                 Assert.Equal(((Command)commands.GetChild(0)).Guid, ((Cycle)command.GetChild(2)).Command);
+                Hide(cycle);
             }
             using (TemporalCommandDialog temporal = new TemporalCommandDialog())
             {
@@ -171,6 +215,7 @@ namespace Tests.AldeRia
                 Assert.Equal(((Command)commands.GetChild(0)).Guid, ((Temporal)command.GetChild(0)).Command);
                 Assert.Equal(Guid.Empty, ((Temporal)command.GetChild(1)).Command);
                 Assert.Equal(500u, ((Temporal)command.GetChild(1)).Time);
+                Hide(temporal);
             }
         }
 
