@@ -107,7 +107,9 @@ namespace SaiPrint
 					}
 				}
 
-				Add(2, control.Name + (assigned.Count > 0 ? ":  " + String.Join(", ", assigned.ToArray()) : ""));
+				// The copies in a shift take their name from the control list's control
+				String name = control.Name ?? (control.Template == null ? null : control.Template.Name);
+				Add(2, name + (assigned.Count > 0 ? ":  " + String.Join(", ", assigned.ToArray()) : ""));
 				AddControls(control, commands);
 			}
 		}
