@@ -19,7 +19,7 @@ namespace Zalvazo.Localization
         /// <summary>True when this is the language the UI shows now.</summary>
         public bool IsCurrentCulure
         {
-            get { return Thread.CurrentThread.CurrentUICulture.Name == Name; }
+            get { CultureInfo ui = Thread.CurrentThread.CurrentUICulture; return ui.Name == Name || ui.Parent.Name == Name; }
         }
     }
 
