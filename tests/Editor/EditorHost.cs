@@ -215,6 +215,9 @@ namespace Tests.Editor
                 EventsInstance.Events.HidDevicePluggedIn.Unregister(m_deviceChange);
                 EventsInstance.Events.HidDeviceRemoved.Unregister(m_deviceChange);
                 EventsInstance.Events.DeviceChanged.Unregister(m_deviceChanged);
+                // The program ends here; in the test process the closed editor must open no
+                // device for the tests that follow.
+                EventsInstance.Events.DeviceChanged.Unregister((Handler<DeviceChangedArgs>)Delegate.CreateDelegate(typeof(Handler<DeviceChangedArgs>), Editor, "Handler_DeviceChanged"));
             });
         }
     }
