@@ -67,6 +67,9 @@ namespace Tests.Editor
         public void Dispose()
         {
             Host.Dispose();
+            // Unplugged, the device ends the reads of every editor that opened it.
+            Directory.Delete(Dir, true);
+            Thread.Sleep(500);
             Environment.SetEnvironmentVariable("ZALVAZO_DEVICES", m_devices);
         }
     }

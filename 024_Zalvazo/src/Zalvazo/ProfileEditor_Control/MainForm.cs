@@ -609,7 +609,11 @@ namespace Zalvazo.ProfileEditor_Control
             if (m_showingDevice != null)
                 m_showingDevice.Close();
             if (m_showingDeviceReader != null)
+            {
                 m_showingDeviceReader.Close();
+                // pass event along that the device has been closed
+                EventsInstance.Events.HidDeviceClosed.Broadcast(new HidDeviceClosedArgs(m_showingDeviceReader.LinkName));
+            }
         }
 
         /// <summary>
