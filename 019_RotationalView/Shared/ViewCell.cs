@@ -88,6 +88,7 @@ namespace Zalvazo.ViewData
 				banded.AssignmentControl = m_editControl;
 				banded.TemplateControl = template;
 				banded.Commandlist = m_commandList;
+				banded.CellHeight = 65;	// the header row above the bands holds the toolbar, which its designer puts 39 down
 				Bands bands = m_editControl.FindChild(Bands.StaticTag) as Bands;
 				banded.Bands = (bands == null) ? null : bands.CloneNoSave(null) as Bands;
 				banded.InplaceFinished += Editor_InplaceFinished;
@@ -95,6 +96,8 @@ namespace Zalvazo.ViewData
 			} else if(current is CommandCycle) {
 				CycleCommandEditor cycle = new CycleCommandEditor();
 				cycle.CommandList = m_commandList;
+				cycle.ShowButtons = true;
+				cycle.NameHeight = 20;
 				cycle.Command = (CommandCycle)current;
 				cycle.InplaceFinished += Editor_InplaceFinished;
 				editor = cycle;

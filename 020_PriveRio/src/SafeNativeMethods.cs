@@ -7,7 +7,7 @@ namespace Zalvazo.Devices
 {
 	/// <summary>
 	/// The Windows calls the device classes make: setupapi enumeration, kernel32 device I/O and
-	/// hid.dll. The device change notifications (user32) are declared beside the window code.
+	/// hid.dll, and the user32 device change notifications.
 	/// </summary>
 	internal static partial class SafeNativeMethods
 	{
@@ -186,6 +186,14 @@ namespace Zalvazo.Devices
 		[DllImport("hid.dll", SetLastError = true)]
 		[return: MarshalAs(UnmanagedType.U1)]
 		internal static extern bool HidD_SetFeature(IntPtr device, byte[] reportBuffer, int reportBufferLength);
+		#endregion
+
+		#region user32
+		[DllImport("user32.dll", SetLastError = true)]
+		internal static extern IntPtr RegisterDeviceNotification(IntPtr recipient, ref DEV_BROADCAST_DEVICEINTERFACE filter, int flags);
+
+		[DllImport("user32.dll", SetLastError = true)]
+		internal static extern bool UnregisterDeviceNotification(IntPtr handle);
 		#endregion
 	}
 

@@ -1,9 +1,10 @@
 // Stand-in for user32 RegisterDeviceNotification / UnregisterDeviceNotification, i.e. for the
-// Windows plug-and-play broadcast of WM_DEVICECHANGE. Mono's windows live in Mono's own message
-// queue, which no native library can post to, so this part is managed: it watches the simulated
-// devices (stubs/native/devices.c, through the same setupapi calls DeviceList makes) and posts
-// WM_DEVICECHANGE with a DEV_BROADCAST_DEVICEINTERFACE to each registered window when a device
-// file appears in or leaves the devices folder.
+// Windows plug-and-play broadcast of WM_DEVICECHANGE, under Mono only: Zalvazo.Devices.dll.config
+// maps user32.dll to libwinstub.so, whose RegisterDeviceNotification (stubs/native/user32_notify.c)
+// calls Register here, since only managed code can post to Mono's own message queue. It watches
+// the simulated devices (stubs/native/devices.c, through the same setupapi calls DeviceList makes)
+// and posts WM_DEVICECHANGE with a DEV_BROADCAST_DEVICEINTERFACE to each registered window when a
+// device file appears in or leaves the devices folder.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -13,19 +14,6 @@ using System.Threading;
 
 namespace Zalvazo.Devices
 {
-	internal static partial class SafeNativeMethods
-	{
-		internal static IntPtr RegisterDeviceNotification(IntPtr recipient, ref DEV_BROADCAST_DEVICEINTERFACE filter, int flags)
-		{
-			return DeviceNotification.Register(recipient, filter.dbcc_classguid);
-		}
-
-		internal static bool UnregisterDeviceNotification(IntPtr handle)
-		{
-			return DeviceNotification.Unregister(handle);
-		}
-	}
-
 	internal class DeviceNotification
 	{
 		static readonly object s_lock = new object();

@@ -116,6 +116,8 @@ namespace Tests.AldeRia
                 Menu(block, 15, "QuantizeTimeDialog", form => ((NumericUpDown)Find(form, "UpDownValue")).Value = 0.25M);
                 ((CheckBox)Find(dialog, "CheckRecord")).Checked = false;
                 Call(block, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, block.Height / 2, 0));
+                Clipboard.Clear();
+                Call(block, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 10, block.Height / 2, 0));     // the menu, the clipboard empty
                 Menu(block, 14, "SetDelayDialog", form => ((NumericUpDown)Find(form, "UpDownValue")).Value = 1.5M);
                 dialog.Refresh();
 
@@ -180,7 +182,7 @@ namespace Tests.AldeRia
         public void CycleAndTemporalDialogsBuildTheirListsFromTheCommands()
         {
             CommandList commands = Commands("Jump", "Duck");
-            Clipboard.SetText("x");     // Mono gives no data object for an empty clipboard
+            Clipboard.Clear();
             using (CycleCommandDialog cycle = new CycleCommandDialog())
             {
                 cycle.CommandList = commands;

@@ -5,6 +5,8 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
+using Tests.Views;
 using Xunit;
 using Zalvazo;
 using Zalvazo.DeviceSeeds;
@@ -93,13 +95,12 @@ namespace Tests.Controllers
 		[Fact]
 		public void ABaliasWithoutAPluginFallsBackToDefaultAndMinusDLoadsAPluginByName()
 		{
-			string file = Filenames.MakeDeviceDLLFilename(Guid.NewGuid());
-			Assert.False(File.Exists(file));
-			IProfileDevice device = Load(Filenames.MakeDeviceDLLFilename("Default"));
-			Assert.Equal("Default.Controller", device.GetType().FullName);
-			Assert.Equal("GridView", device.Views(string.Empty).Single().Id);
+			Guid balias = Guid.NewGuid();
+			Assert.False(File.Exists(Filenames.MakeDeviceDLLFilename(balias)));
+			using (Form form = new Form())
+				Assert.Equal("GridView", GridViewsTests.Shown(GridViewsTests.ShowController(form, balias)).Id);
 
-			device = Load(Filenames.MakeDeviceDLLFilename("3bddb53d_2de3_42c3_9ebf_c599834f5ba5"));
+			IProfileDevice device = Load(Filenames.MakeDeviceDLLFilename("3bddb53d_2de3_42c3_9ebf_c599834f5ba5"));
 			Assert.Equal("CyborgPad.Controller", device.GetType().FullName);
 		}
 	}

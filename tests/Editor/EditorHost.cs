@@ -66,8 +66,11 @@ namespace Tests.Editor
 
             Editor = new MainForm();
             Editor.InitEvents(events);
+            Editor.Dock = DockStyle.Fill;
+            Form.ClientSize = new System.Drawing.Size(800, 600);
             Form.Controls.Add(Editor);
             Editor.CreateControl();
+            Editor.ViewsVisible = true;     // as MainWindow does once it is visible
         }
 
         static void SetDevice(Seed seed)
@@ -137,6 +140,8 @@ namespace Tests.Editor
             Do(delegate
             {
                 ToolStripItem item = ((ToolStrip)Find(Editor, typeof(ToolStrip))).Items[name];
+                if (!item.Visible)
+                    throw new Exception(name + " is not on screen");
                 if (item is ToolStripSplitButton)
                     ((ToolStripSplitButton)item).PerformButtonClick();
                 else

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using BraveRia;
@@ -162,24 +163,28 @@ namespace Tests.Editor
         }
 
         [Fact]
-        public void TestProfilePutsATemporaryProfileOnTheDeviceAndRestoresTheOldOne()
+        public void TestProfilePutsATemporaryProfileOnTheDeviceLogsKeysAndOkRestoresTheOldOne()
         {
             string old = NewPath("old");
             File.WriteAllText(old, "");
             new TorontoDevice(m_fx.Link).Profile = old;
-            string during = null, text = null;
+            string during = null, text = null, log = null;
             m_host.Click("toolStripTestButton", (Func<Form, bool>)delegate(Form dialog)
             {
                 if (!(dialog is Testing))
                     return false;
                 during = new TorontoDevice(m_fx.Link).Profile;
                 text = File.ReadAllText(during);
-                dialog.Close();
+                Control box = dialog.Controls["tbTest"];
+                typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.F) });
+                log = box.Text;
                 return true;
-            });
+            }, "OK");
             Assert.NotEqual(old, during);
             Assert.Contains(m_fx.Seed.Guid.ToString(), text);
+            Assert.Contains("F", log);
             Assert.Equal(old, new TorontoDevice(m_fx.Link).Profile);
+            Assert.False(File.Exists(during));
         }
 
         [Fact]

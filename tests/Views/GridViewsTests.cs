@@ -126,11 +126,13 @@ namespace Tests.Views
 			}
 		}
 
+		static readonly Guid PadsBalias = new Guid("3bddb53d-2de3-42c3-9ebf-c599834f5ba5");
+
 		/// <summary>
-		/// The editor control hosted in a form, the pad's seed selected and its plug-in shown as the
-		/// main window does it.
+		/// The editor control hosted in a form, the seed of a balias selected (when there is one)
+		/// and its plug-in shown as the main window does it.
 		/// </summary>
-		static MainForm ShowPads(Form form)
+		internal static MainForm ShowController(Form form, Guid balias)
 		{
 			Directory.CreateDirectory(Zalvazo.Folders.Controllers);
 			File.Copy(Path.Combine(Path.GetDirectoryName(typeof(GridViewsTests).Assembly.Location), "../../out/Controllers/3bddb53d_2de3_42c3_9ebf_c599834f5ba5.dll"), Zalvazo.Folders.Controllers + "3bddb53d_2de3_42c3_9ebf_c599834f5ba5.dll", true);
@@ -141,14 +143,13 @@ namespace Tests.Views
 			form.Controls.Add(editor);
 			form.Show();
 			Application.DoEvents();
-			Guid pads = new Guid("3bddb53d-2de3-42c3-9ebf-c599834f5ba5");
-			foreach (Seed seed in Seeds.Instance) if (seed.Guid == pads) Seeds.Instance.CurSeed = seed;
+			foreach (Seed seed in Seeds.Instance) if (seed.Guid == balias) Seeds.Instance.CurSeed = seed;
 			editor.ViewsVisible = true;
-			editor.ShowController(pads, new Guid("14f77a73-1e44-4cd4-86f3-4aabd1db018a"));
+			editor.ShowController(balias, new Guid("14f77a73-1e44-4cd4-86f3-4aabd1db018a"));
 			return editor;
 		}
 
-		static IProfileView Shown(MainForm editor)
+		internal static IProfileView Shown(MainForm editor)
 		{
 			ToolStripContainer container = editor.Controls.OfType<ToolStripContainer>().Single();
 			return container.ContentPanel.Controls.OfType<IProfileView>().Single(v => v.Visible);
@@ -160,17 +161,30 @@ namespace Tests.Views
 			File.Delete(Zalvazo.Folders.Profile + "/ViewsStatus.xml");	// no view remembered yet
 			using (Form form = new Form())
 			{
-				MainForm editor = ShowPads(form);
-				ToolStripItem views = editor.Controls.OfType<ToolStripContainer>().Single().TopToolStripPanel.Controls.OfType<ToolStrip>().Single().Items[4];
+				MainForm editor = ShowController(form, PadsBalias);
+				ToolStripContainer container = editor.Controls.OfType<ToolStripContainer>().Single();
+				ToolStrip bar = container.TopToolStripPanel.Controls.OfType<ToolStrip>().Single();
+				ToolStripItem views = bar.Items[4];
 				Assert.True(views.Available);
 				Assert.Equal("BmpView", Shown(editor).Id);
+				Assert.True(bar.Visible);
+				Assert.Equal(bar.Height, container.ContentPanel.Top);	// laid out at once, not behind the view
 				views.PerformClick();
 				Assert.Equal("GridPlusView", Shown(editor).Id);
+				Assert.True(bar.Visible);
+
+				// RotationalView, with buttons of its own, hides the bar.
+				Control rotational = (Control)RotationalViewTests.Load();
+				rotational.Visible = false;
+				container.ContentPanel.Controls.Add(rotational);
+				rotational.Visible = true;
+				Assert.False(bar.Visible);
+				((IProfileView)rotational).Close();
 				Assert.True(editor.AskForClose());
 			}
 			using (Form form = new Form())
 			{
-				Assert.Equal("GridPlusView", Shown(ShowPads(form)).Id);
+				Assert.Equal("GridPlusView", Shown(ShowController(form, PadsBalias)).Id);
 			}
 		}
 	}

@@ -124,7 +124,7 @@ namespace Tests.Views
 			}
 		}
 
-		static IProfileView Load()
+		internal static IProfileView Load()
 		{
 			return ((IProfileDevice)Activator.CreateInstance(Mice.GetType("CyborgMouse_V5.Controller"))).Views(null)[0];
 		}

@@ -72,6 +72,15 @@ namespace ProfileViews
 			m_profileEvents.ShiftStateDeleted.Unregister(Event_ShiftStateDeleted);
 		}
 
+		/// <summary>
+		/// Shown, the view brings back the editor's toolbar, which RotationalView hides for its own buttons.
+		/// </summary>
+		protected override void OnVisibleChanged(EventArgs e)
+		{
+			base.OnVisibleChanged(e);
+			if(Visible) { m_profileEvents.ToolStripVisible.Broadcast(new ToolStripVisibleArgs(true)); }
+		}
+
 		#region IDeviceView Members
 		/// <summary>
 		/// Reads the layout and the picture it names from the controller's resources.

@@ -618,8 +618,8 @@ namespace AldeRia.Impl
             }
 
             // Figure out if the clipboard has text
-            bool texted = Clipboard.GetDataObject().GetDataPresent(DataFormats.Text)
-                || Clipboard.GetDataObject().GetDataPresent(ClipboardDataFormat); 
+            bool texted = Clipboard.ContainsText()
+                || Clipboard.ContainsData(ClipboardDataFormat); 
 
             // Enable or disable menu items based on state of clipboard and selections
             // REMEMBER: need to update numbers if new items are added!

@@ -401,7 +401,7 @@ namespace AldeRia.Impl {
 				}
 			}
 
-			bool data = Clipboard.GetDataObject ().GetDataPresent (CycleCommandControl.ClipboardDataFormat);
+			bool data = Clipboard.ContainsData (CycleCommandControl.ClipboardDataFormat);
 
 			m_contextmenu.Items[0].Enabled = itemselected;      // cut
 			m_contextmenu.Items[1].Enabled = itemselected;      // copy

@@ -403,7 +403,7 @@ namespace AldeRia.Impl
                 }
             }
 
-            bool clipboard = Clipboard.GetDataObject().GetDataPresent(ClipboardDataFormat);
+            bool clipboard = Clipboard.ContainsData(ClipboardDataFormat);
 
             m_contextmenu.Items[0].Enabled = selected;
             m_contextmenu.Items[1].Enabled = selected;

@@ -757,6 +757,10 @@ namespace Zalvazo.ProfileEditor_Control
             if (m_toolStrip.Visible == args.Visible)
                 return;
             m_toolStrip.Visible = args.Visible;
+            // The top panel is shown anew with its bar: Mono leaves it unmapped while the hidden
+            // bar left it empty, and its layout alone does not bring it back.
+            m_toolStripContainer.TopToolStripPanelVisible = false;
+            m_toolStripContainer.TopToolStripPanelVisible = true;
             Invalidate();
         }
 

@@ -198,6 +198,7 @@ namespace Zalvazo.ProfileEditor_Control
         {
             // Constant vertical scroll bar so it doesn't flicker when textbox expands.
             ScrollBars = RichTextBoxScrollBars.ForcedVertical;
+            textForRtb = Rtf;
         }
 
         /// <summary>
