@@ -7,6 +7,7 @@ using BraveRia.Schema.SD;
 using Zalvazo.CustomArgs;
 using Zalvazo.Interfaces;
 using SaiInplaceEdit;
+using Pr0fileEditorForms;
 
 namespace Zalvazo.ViewData
 {
@@ -18,6 +19,8 @@ namespace Zalvazo.ViewData
 	public class ViewCell
 	{
 		const uint PressBand = 1;	// The band that holds a button's command, as the views read it
+		internal const int MinSensitivity = 1;	// The range of the sensitivity sliders
+		internal const int MaxSensitivity = 30;
 
 		private uint m_hid;
 		private Control m_parent;
@@ -27,6 +30,7 @@ namespace Zalvazo.ViewData
 		private Shift m_shift;
 
 		private ControlProgrammable m_editControl;
+		private Point m_at;
 
 		public ViewCell(uint hid)
 		{
@@ -61,39 +65,66 @@ namespace Zalvazo.ViewData
 		private void Event_ShiftStateSelectionChange(ShiftStateSelectionChangeArgs args) { m_shift = args.ShiftState; }
 
 		/// <summary>
-		/// Opens the editor for the control in the current shift: an axis's bands, a cycle and a
-		/// key or macro command (or a new one) in place, a temporal command in its dialog.
+		/// Opens the menu of the control in the current shift at the click. A button, key or hat
+		/// offers new key presses, a new macro and a new cycle or timed command, and when programmed
+		/// its own command to edit and Unprogrammed; an axis offers its bands, its response curve and
+		/// its sensitivity. Each entry opens the editor that fits.
 		/// </summary>
 		public void MouseClickInCell(MouseEventArgs e)
 		{
 			if(m_shift == null || m_commandList == null || m_parent == null) { return; }
 			m_editControl = m_shift.FindControl(m_hid) as ControlProgrammable;
 			if(m_editControl == null) { return; }
-			ControlProgrammable template = ControlProgrammable.FindProgrammableControl(m_hid, m_controlList);
-			bool axis = m_editControl.RoleType == PersistRole.EnumRoleType.Axis;
+			m_at = e.Location;
 			Command current = m_editControl.Programmed ? SDDataManipulation.FindCommand(m_commandList, m_editControl.Command(PressBand)) : null;
 
-			if(!axis && current is CommandTemporal) {
-				TemporalCommandDialog dialog = new TemporalCommandDialog();
-				dialog.CommandList = m_commandList;
-				dialog.Command = (CommandTemporal)current;
-				if(dialog.ShowDialog(m_parent) == DialogResult.OK) { Apply(dialog.Command); }
-				dialog.Dispose();
+			ContextMenuStrip menu = new ContextMenuStrip();
+			if(m_editControl is ControlAxis) {
+				menu.Items.Add(Localize.EditBands, null, delegate { EditBands(); });
+				menu.Items.Add(AldeRiaRes.Resource.Manager.GetString("title_envelope"), null, delegate { EditEnvelope(); });
+				menu.Items.Add(Localize.Sensitivity, null, delegate { m_parent.BeginInvoke(new MethodInvoker(EditSensitivity)); });	// the slider captures the mouse once the menu has let it go
+			} else {
+				menu.Items.Add(Localize.CommandNewKeyPresses, null, delegate { Edit(null); });
+				menu.Items.Add(Localize.CommandNewMacro, null, delegate {
+					ActionCommandDialog macro = new ActionCommandDialog(TemplateName());
+					ShowDialog(macro, delegate { return macro.Command; });
+				});
+				ToolStripMenuItem advanced = new ToolStripMenuItem(Localize.CommandNewAdvanced);
+				advanced.DropDownItems.Add(AldeRiaRes.Resource.Manager.GetString("title_cyclecommand"), null, delegate {
+					CycleCommandDialog cycle = new CycleCommandDialog();
+					cycle.CommandList = m_commandList;
+					ShowDialog(cycle, delegate { return cycle.Command; });
+				});
+				advanced.DropDownItems.Add(AldeRiaRes.Resource.Manager.GetString("title_temporalcommand"), null, delegate { EditTemporal(CommandTemporal.CreateNode(null)); });
+				menu.Items.Add(advanced);
+				if(current != null) {
+					menu.Items.Add(new ToolStripSeparator());
+					menu.Items.Add(current.Name, null, delegate { Edit(current); });
+					menu.Items.Add(Localize.Unprogrammed, null, delegate { Unprogram(); });
+				}
+			}
+			menu.Show(m_parent, e.Location);
+		}
+
+		private string TemplateName()
+		{
+			ControlProgrammable template = ControlProgrammable.FindProgrammableControl(m_hid, m_controlList);
+			return (template != null) ? template.Name : string.Empty;
+		}
+
+		/// <summary>
+		/// A command of a button, key or hat: a timed one in its dialog, a cycle, a key or macro
+		/// command, or new key presses (null) in place.
+		/// </summary>
+		private void Edit(Command current)
+		{
+			if(current is CommandTemporal) {
+				EditTemporal((CommandTemporal)current);
 				return;
 			}
 
 			Control editor;
-			if(axis) {
-				BandedEditor banded = new BandedEditor();
-				banded.AssignmentControl = m_editControl;
-				banded.TemplateControl = template;
-				banded.Commandlist = m_commandList;
-				banded.CellHeight = 65;	// the header row above the bands holds the toolbar, which its designer puts 39 down
-				Bands bands = m_editControl.FindChild(Bands.StaticTag) as Bands;
-				banded.Bands = (bands == null) ? null : bands.CloneNoSave(null) as Bands;
-				banded.InplaceFinished += Editor_InplaceFinished;
-				editor = banded;
-			} else if(current is CommandCycle) {
+			if(current is CommandCycle) {
 				CycleCommandEditor cycle = new CycleCommandEditor();
 				cycle.CommandList = m_commandList;
 				cycle.ShowButtons = true;
@@ -105,7 +136,7 @@ namespace Zalvazo.ViewData
 				CommandAction command = current as CommandAction;
 				if(command == null) {
 					command = CommandAction.CreateNode(null);
-					command.Name = (template != null) ? template.Name : string.Empty;
+					command.Name = TemplateName();
 				}
 				ActionCommandEditor action = new ActionCommandEditor();
 				action.ShowName = true;
@@ -113,10 +144,114 @@ namespace Zalvazo.ViewData
 				action.InplaceFinished += Editor_InplaceFinished;
 				editor = action;
 			}
+			Open(editor);
+		}
 
-			Size size = new Size(Math.Min(320, m_parent.ClientSize.Width), 110);
-			editor.Bounds = new Rectangle(Math.Max(0, Math.Min(e.X, m_parent.ClientSize.Width - size.Width)), Math.Max(0, Math.Min(e.Y, m_parent.ClientSize.Height - size.Height)), size.Width, size.Height);
+		private void EditTemporal(CommandTemporal command)
+		{
+			TemporalCommandDialog dialog = new TemporalCommandDialog();
+			dialog.CommandList = m_commandList;
+			dialog.Command = command;
+			ShowDialog(dialog, delegate { return dialog.Command; });
+		}
+
+		private void EditBands()
+		{
+			BandedEditor banded = new BandedEditor();
+			banded.AssignmentControl = m_editControl;
+			banded.TemplateControl = ControlProgrammable.FindProgrammableControl(m_hid, m_controlList);
+			banded.Commandlist = m_commandList;
+			banded.CellHeight = 65;	// the header row above the bands holds the toolbar, which its designer puts 39 down
+			Bands bands = m_editControl.FindChild(Bands.StaticTag) as Bands;
+			banded.Bands = (bands == null) ? null : bands.CloneNoSave(null) as Bands;
+			banded.InplaceFinished += Editor_InplaceFinished;
+			Open(banded);
+		}
+
+		/// <summary>
+		/// The axis's response curve on a copy of its envelope, a new one when it has none.
+		/// </summary>
+		private void EditEnvelope()
+		{
+			Envelope envelope = m_editControl.FindChild(Envelope.StaticTag) as Envelope;
+			EnvelopeDialog dialog = new EnvelopeDialog();
+			dialog.Envelope = (envelope == null) ? Envelope.CreateNode(null) : envelope.Clone(null) as Envelope;
+			if(dialog.ShowDialog(m_parent) == DialogResult.OK) { Replace(dialog.Envelope, Envelope.StaticTag); }
+			dialog.Dispose();
+		}
+
+		/// <summary>
+		/// The slider that fits the sensitivity node the axis holds: a mouse's X and Y together, a
+		/// directional one, or the axis's own, made when it has none.
+		/// </summary>
+		private void EditSensitivity()
+		{
+			SensitivityNode node = null;
+			foreach(Base b in m_editControl) {
+				if(b is SensitivityNode) { node = (SensitivityNode)b; }
+			}
+			if(node == null) { node = SensitivityNode.CreateNode(null); }
+			SensitivityNode[] nodes = { node };
+			EventHandler<AldeRia.Utils.InplaceEditFinishedEventArgs> finished = delegate(object sender, AldeRia.Utils.InplaceEditFinishedEventArgs e) { Slider_Finished(e.Oked, nodes); };
+			// 290 pixels: ten to each step of the range; the mouse's slider has three rows of handles.
+			Control slider;
+			if(node is MouseX || node is MouseY) {
+				MousePointer mouse = new MousePointer(m_shift);
+				nodes = new SensitivityNode[] { mouse.X, mouse.Y };
+				MouseSlider mouseSlider = new MouseSlider(m_parent, Place(new Size(290, 32)), mouse, 0, SystemBrushes.Window);
+				mouseSlider.InplaceFinished += finished;
+				slider = mouseSlider;
+			} else if(node is Directional) {
+				DirectionalSensitivitySlider directional = new DirectionalSensitivitySlider(m_parent, Place(new Size(290, 20)), MinSensitivity, MaxSensitivity, (Directional)node, SystemBrushes.Window);
+				directional.InplaceFinished += finished;
+				slider = directional;
+			} else {
+				AxisSensitivitySlider axis = new AxisSensitivitySlider(m_parent, Place(new Size(290, 20)), MinSensitivity, MaxSensitivity, node, SystemBrushes.Window);
+				axis.InplaceFinished += finished;
+				slider = axis;
+			}
+			slider.BringToFront();
+		}
+
+		private void Slider_Finished(bool ok, SensitivityNode[] nodes)
+		{
+			if(!ok) { return; }
+			foreach(SensitivityNode node in nodes) {
+				if(node.Parent == null) { node.Parent = m_editControl; }
+				node.UpSaveFlag(true);
+			}
+			Broadcast();
+		}
+
+		/// <summary>
+		/// Takes the command off the control: it is no longer programmed in this shift.
+		/// </summary>
+		private void Unprogram()
+		{
+			m_editControl.RoleType = PersistRole.EnumRoleType.Virtual;
+			m_editControl.UpSaveFlag(true);
+			Broadcast();
+		}
+
+		private void ShowDialog(Form dialog, Func<Command> command)
+		{
+			if(dialog.ShowDialog(m_parent) == DialogResult.OK) { Apply(command()); }
+			dialog.Dispose();
+		}
+
+		/// <summary>
+		/// An in-place editor at the click, kept inside the parent.
+		/// </summary>
+		private void Open(Control editor)
+		{
+			editor.Bounds = Place(new Size(320, 110));
 			InplaceEditManager.Instance.Open(m_parent, editor, Editor_Closed);
+		}
+
+		private Rectangle Place(Size size)
+		{
+			size.Width = Math.Min(size.Width, m_parent.ClientSize.Width);
+			return new Rectangle(Math.Max(0, Math.Min(m_at.X, m_parent.ClientSize.Width - size.Width)), Math.Max(0, Math.Min(m_at.Y, m_parent.ClientSize.Height - size.Height)), size.Width, size.Height);
 		}
 
 		private void Editor_InplaceFinished(object sender, AldeRia.Utils.InplaceEditFinishedEventArgs e)
@@ -132,18 +267,26 @@ namespace Zalvazo.ViewData
 			if(!ok) { return; }
 			BandedEditor banded = editor as BandedEditor;
 			if(banded != null) {
-				Bands old = m_editControl.FindChild(Bands.StaticTag) as Bands;
-				if(old != null) { old.Parent = null; }
-				Bands bands = banded.Bands;
-				bands.Parent = m_editControl;
-				bands.UpSaveFlag(true);
-				Broadcast();
+				Replace(banded.Bands, Bands.StaticTag);
 				return;
 			}
 			ActionCommandEditor action = editor as ActionCommandEditor;
 			if(action != null) { Apply(action.Command); }
 			CycleCommandEditor cycle = editor as CycleCommandEditor;
 			if(cycle != null) { Apply(cycle.Command); }
+		}
+
+		/// <summary>
+		/// Puts a node in place of the control's child with its tag, marks it for saving and
+		/// broadcasts the change.
+		/// </summary>
+		private void Replace(Base node, string tag)
+		{
+			Base old = m_editControl.FindChild(tag);
+			if(old != null) { old.Parent = null; }
+			node.Parent = m_editControl;
+			node.UpSaveFlag(true);
+			Broadcast();
 		}
 
 		/// <summary>

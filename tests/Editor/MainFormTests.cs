@@ -41,11 +41,20 @@ namespace Tests.Editor
                     && ControlProgrammable.FindProgrammableControl(0x00090003, controls) is ControlButton)
                     Seed = s;
             }
-            Device = Path.Combine(Dir, "Pad.dev");
-            File.WriteAllText(Device, "vid=06A3\npid=0C80\ninterfaces={6c3e1b52-7d8a-4f0e-9b57-2e4a1d9c0f31} {4d1e55b2-f16f-11cf-88cb-001111000030}\n"
-                + "alias=14f77a73-1e44-4cd4-86f3-4aabd1db018a\nbalias=" + Seed.Guid + "\nprofile=\nbuttons=12\nvalues=30:0:255 31:0:255\n"
-                + "button.2=0\nbutton.3=0\nvalue.30=128\nvalue.31=128\n");
+            Device = Plug("Pad.dev", Seed.Guid, "14f77a73-1e44-4cd4-86f3-4aabd1db018a");
             Host = new EditorHost();
+        }
+
+        /// <summary>
+        /// Plugs in a device of a seed's controller, with the skin an alias names.
+        /// </summary>
+        public string Plug(string name, Guid balias, string alias)
+        {
+            string device = Path.Combine(Dir, name);
+            File.WriteAllText(device, "vid=06A3\npid=0C80\ninterfaces={6c3e1b52-7d8a-4f0e-9b57-2e4a1d9c0f31} {4d1e55b2-f16f-11cf-88cb-001111000030}\n"
+                + "alias=" + alias + "\nbalias=" + balias + "\nprofile=\nbuttons=12\nvalues=30:0:255 31:0:255\n"
+                + "button.2=0\nbutton.3=0\nvalue.30=128\nvalue.31=128\n");
+            return device;
         }
 
         public string Link

@@ -84,7 +84,7 @@ namespace Tests.Views
 			return profile;
 		}
 
-		static void Raise(Control control, string method, EventArgs args)
+		internal static void Raise(Control control, string method, EventArgs args)
 		{
 			control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { args });
 		}
@@ -114,6 +114,7 @@ namespace Tests.Views
 				Assert.Equal("Paste", cell.Text);
 
 				Raise(cell, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+				Tests.Editor.CellMenuTests.Entries("Paste");
 				panel.Controls.OfType<ActionCommandEditor>().Single().Controls.OfType<TextBox>().First().Text = "Fire";
 				Raise(panel, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 590, 490, 0));
 

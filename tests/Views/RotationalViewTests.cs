@@ -145,6 +145,7 @@ namespace Tests.Views
 				Assert.Equal("Paste", host.ShownCommand(LeftButton));
 
 				host.ClickCell(20, 75);
+				Tests.Editor.CellMenuTests.Entries("Paste");
 				ActionCommandEditor editor = host.Find<ActionCommandEditor>(e => true);
 				editor.Controls.OfType<TextBox>().First().Text = "Fire";
 				Raise(host.Panel, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 300, 300, 0));
