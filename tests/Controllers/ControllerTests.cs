@@ -45,6 +45,14 @@ namespace Tests.Controllers
 		static ControllerTests()
 		{
 			EventsInstance.Events = new ProfileEventsClass();	// as the main window starts it, before any view
+			Install();
+		}
+
+		/// <summary>
+		/// The plug-ins the build put in out/Controllers, where the program finds them.
+		/// </summary>
+		internal static void Install()
+		{
 			string built = Path.Combine(Folders.Program, "..", "..", "out", "Controllers");
 			Directory.CreateDirectory(Folders.Controllers);
 			foreach (string dll in Directory.GetFiles(built, "*.dll")) File.Copy(dll, Folders.Controllers + Path.GetFileName(dll), true);

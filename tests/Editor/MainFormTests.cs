@@ -42,6 +42,7 @@ namespace Tests.Editor
                     Seed = s;
             }
             Device = Plug("Pad.dev", Seed.Guid, "14f77a73-1e44-4cd4-86f3-4aabd1db018a");
+            Tests.Controllers.ControllerTests.Install();
             Host = new EditorHost();
         }
 

@@ -135,8 +135,7 @@ namespace Tests.Views
 		/// </summary>
 		internal static MainForm ShowController(Form form, Guid balias)
 		{
-			Directory.CreateDirectory(Zalvazo.Folders.Controllers);
-			File.Copy(Path.Combine(Path.GetDirectoryName(typeof(GridViewsTests).Assembly.Location), "../../out/Controllers/3bddb53d_2de3_42c3_9ebf_c599834f5ba5.dll"), Zalvazo.Folders.Controllers + "3bddb53d_2de3_42c3_9ebf_c599834f5ba5.dll", true);
+			Tests.Controllers.ControllerTests.Install();
 			EventsInstance.Events = new ProfileEventsClass();
 			MainForm editor = new MainForm();
 			editor.InitEvents((ProfileEventsClass)EventsInstance.Events);
