@@ -161,7 +161,7 @@ namespace Zalvazo.ViewData
 			banded.AssignmentControl = m_editControl;
 			banded.TemplateControl = ControlProgrammable.FindProgrammableControl(m_hid, m_controlList);
 			banded.Commandlist = m_commandList;
-			banded.CellHeight = 65;	// the header row above the bands holds the toolbar, which its designer puts 39 down
+			banded.CellHeight = 70;	// the header row above the bands holds the toolbar, 25 high and 39 down in the designer, lower once scaled to the font
 			Bands bands = m_editControl.FindChild(Bands.StaticTag) as Bands;
 			banded.Bands = (bands == null) ? null : bands.CloneNoSave(null) as Bands;
 			banded.InplaceFinished += Editor_InplaceFinished;

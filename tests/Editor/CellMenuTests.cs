@@ -67,6 +67,14 @@ namespace Tests.Editor
                 d.Controls.Find("EditName", true)[0].Text = "Cycle";
                 Strip(d.Controls.Find("m_cycles", true)[0].Controls["m_cycles"], 10);     // Fire
             }));
+            Choose(0x00090002, new[] { "Cycle" });     // its own command, in place: the name above the strip, OK beside it
+            m_host.Do(delegate
+            {
+                CycleCommandEditor editor = InplaceEditor<CycleCommandEditor>();
+                Assert.True(editor.Controls["m_name"].Bottom <= editor.Controls["m_cycles"].Top);
+                Assert.True(editor.Controls["m_ok"].Visible);
+                ((Button)editor.Controls["m_ok"]).PerformClick();
+            });
             Choose(0x00090003, new[] { Localize.CommandNewAdvanced, AldeRiaRes.Resource.Manager.GetString("title_temporalcommand") }, Dialog(delegate(Form d)
             {
                 d.Controls.Find("EditName", true)[0].Text = "Timed";
@@ -98,6 +106,7 @@ namespace Tests.Editor
             m_host.Do(delegate
             {
                 BandedEditor banded = InplaceEditor<BandedEditor>();
+                Assert.True(banded.Controls["toolStripContainer1"].Bottom <= banded.CellHeight);     // the toolbar above the bands
                 GridViewsTests.Raise(banded, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 100, 85, 0));     // in the band: split there
                 ((ToolStrip)banded.Controls.Find("toolStrip1", true)[0]).Items["OkButton"].PerformClick();
             });
