@@ -108,6 +108,14 @@ namespace AldeRia
         }
 
         /// <summary>
+        /// The rows are laid out from the editor's size alone, once it is scaled.
+        /// </summary>
+        protected override bool ScaleChildren
+        {
+            get { return false; }
+        }
+
+        /// <summary>
         /// Three curve type buttons and the track bar of the curve's bend, 0..65535.
         /// </summary>
         private RadioButton[] AddCurveRow(Panel row, out TrackBar bend)

@@ -113,6 +113,13 @@ namespace Tests.Editor
             Choose(XAxis, new[] { AldeRiaRes.Resource.Manager.GetString("title_envelope") }, Dialog(delegate(Form d)
             {
                 Control editor = d.Controls.Find("m_envelope", true)[0];
+                using (Form other = new AldeRiaRes.SetDelayResource())     // scaled once, as every dialog
+                    foreach (string name in new[] { "ButtonOk", "ButtonCancel" })
+                    {
+                        Assert.Equal(other.Controls[name].Size, d.Controls[name].Size);
+                        Assert.True(d.ClientRectangle.Contains(d.Controls[name].Bounds));
+                    }
+                Assert.All(editor.Controls.OfType<Panel>(), row => Assert.True(editor.ClientRectangle.Contains(row.Bounds)));
                 ((RadioButton[])editor.GetType().GetField("m_lowertypes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor))[2].PerformClick();
             }));
             Choose(XAxis, new[] { Localize.Sensitivity });

@@ -13,9 +13,19 @@ namespace AldeRiaRes
         protected Button ButtonCancel;
 
         protected ResourceForm(string title, Size clientSize)
+            : this(title, clientSize, true)
+        {
+        }
+
+        /// <summary>
+        /// A dialog whose own InitializeComponent sets AutoScaleDimensions passes scale false, so
+        /// the form is scaled once, there: Mono takes the dialog's setting for a new scale.
+        /// </summary>
+        protected ResourceForm(string title, Size clientSize, bool scale)
         {
             SuspendLayout();
-            AutoScaleDimensions = new SizeF(6F, 13F);
+            if (scale)
+                AutoScaleDimensions = new SizeF(6F, 13F);
             AutoScaleMode = AutoScaleMode.Font;
             ClientSize = clientSize;
             FormBorderStyle = FormBorderStyle.FixedDialog;
