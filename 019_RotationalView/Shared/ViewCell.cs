@@ -87,13 +87,13 @@ namespace Zalvazo.ViewData
 				menu.Items.Add(Localize.CommandNewKeyPresses, null, delegate { Edit(null); });
 				menu.Items.Add(Localize.CommandNewMacro, null, delegate {
 					ActionCommandDialog macro = new ActionCommandDialog(TemplateName());
-					ShowDialog(macro, delegate { return macro.Command; });
+					ShowDialog(macro, delegate { Apply(macro.Command); });
 				});
 				ToolStripMenuItem advanced = new ToolStripMenuItem(Localize.CommandNewAdvanced);
 				advanced.DropDownItems.Add(AldeRiaRes.Resource.Manager.GetString("title_cyclecommand"), null, delegate {
 					CycleCommandDialog cycle = new CycleCommandDialog();
 					cycle.CommandList = m_commandList;
-					ShowDialog(cycle, delegate { return cycle.Command; });
+					ShowDialog(cycle, delegate { Apply(cycle.Command); });
 				});
 				advanced.DropDownItems.Add(AldeRiaRes.Resource.Manager.GetString("title_temporalcommand"), null, delegate { EditTemporal(CommandTemporal.CreateNode(null)); });
 				menu.Items.Add(advanced);
@@ -152,7 +152,7 @@ namespace Zalvazo.ViewData
 			TemporalCommandDialog dialog = new TemporalCommandDialog();
 			dialog.CommandList = m_commandList;
 			dialog.Command = command;
-			ShowDialog(dialog, delegate { return dialog.Command; });
+			ShowDialog(dialog, delegate { Apply(dialog.Command); });
 		}
 
 		private void EditBands()
@@ -176,8 +176,7 @@ namespace Zalvazo.ViewData
 			Envelope envelope = m_editControl.FindChild(Envelope.StaticTag) as Envelope;
 			EnvelopeDialog dialog = new EnvelopeDialog();
 			dialog.Envelope = (envelope == null) ? Envelope.CreateNode(null) : envelope.Clone(null) as Envelope;
-			if(dialog.ShowDialog(m_parent) == DialogResult.OK) { Replace(dialog.Envelope, Envelope.StaticTag); }
-			dialog.Dispose();
+			ShowDialog(dialog, delegate { Replace(dialog.Envelope, Envelope.StaticTag); });
 		}
 
 		/// <summary>
@@ -233,9 +232,12 @@ namespace Zalvazo.ViewData
 			Broadcast();
 		}
 
-		private void ShowDialog(Form dialog, Func<Command> command)
+		/// <summary>
+		/// A modal dialog over the view; OK takes its result into the profile.
+		/// </summary>
+		private void ShowDialog(Form dialog, MethodInvoker ok)
 		{
-			if(dialog.ShowDialog(m_parent) == DialogResult.OK) { Apply(command()); }
+			if(dialog.ShowDialog(m_parent) == DialogResult.OK) { ok(); }
 			dialog.Dispose();
 		}
 
