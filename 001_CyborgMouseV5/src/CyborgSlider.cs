@@ -29,14 +29,20 @@ namespace CyborgMouse_V5
             m_leftValueDisplay  = (Label)Template.FindName("LeftValueDisplay", this);
 
             m_rightValueDisplay  = (Label)Template.FindName("RightValueDisplay", this);
+
+            if (m_leftValueDisplay != null)
+                m_leftValueDisplay.Content = steppedLeftValue();
+
+            if (m_rightValueDisplay != null)
+                m_rightValueDisplay.Content = steppedRightValue();
         }//OnApplyTemplate
 
         protected override void OnLeftValueChanged(Double oldValue, Double newValue)
         {
             base.OnLeftValueChanged(oldValue, newValue);
 
-            // The label is null until the template is applied, so a value set earlier is shown
-            // only after the next change.
+            // The label is null until the template is applied, which then shows a value set
+            // earlier.
             if (m_leftValueDisplay != null)
                 m_leftValueDisplay.Content = steppedLeftValue();
         }//OnValueChanged
