@@ -33,11 +33,11 @@ namespace CyborgMouse_V5
         public void Start()
         {
             Boolean start = false;
-            // A new thread starts only when none exists or the previous one has stopped. Calling
-            // Start while polling is running does nothing.
+            // A new thread starts only when none exists or the previous one has stopped or been
+            // told to stop. Calling Start while polling is running does nothing.
             if(m_modeThread == null)
                 start = true;
-            else if(m_modeThread.ThreadState == ThreadState.Stopped)
+            else if(!m_modeThreadRun || (m_modeThread.ThreadState & ThreadState.Stopped) != 0)
                 start = true;
             if(start)
             {
@@ -67,7 +67,7 @@ namespace CyborgMouse_V5
                 m_modeThreadRun = false;
             }
 
-            while(m_modeThreadRun == true)
+            while(m_modeThreadRun == true && m_modeThread == Thread.CurrentThread)
             {
                 Thread.Sleep(100);
                 
