@@ -21,9 +21,9 @@ namespace Zalvazo.FormattingAndDataBinding
             }
             else
             {
-                // Without a format the culture is ignored, and a null value throws a
-                // NullReferenceException.
-                return value.ToString();
+                // Without a format the culture is ignored, and a null value yields
+                // null.
+                return value == null ? null : value.ToString();
             }
         }
 
