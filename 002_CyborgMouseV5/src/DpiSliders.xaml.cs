@@ -391,6 +391,8 @@ namespace CyborgMouse_V5
 
             m_dpi4.X_Value = m_mode4defaultDpi;
             m_dpi4.Y_Value = m_mode4defaultDpi;
+
+            AnimateToNewValues(m_currentDPISetting.X_Value, m_currentDPISetting.Y_Value);
         }
 
         /// <summary>
