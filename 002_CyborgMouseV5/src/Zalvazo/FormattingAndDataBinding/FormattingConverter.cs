@@ -16,7 +16,7 @@ namespace Zalvazo.FormattingAndDataBinding
                 // English culture.
                 return string.Format(culture, format, value);
             }
-            return value.ToString();
+            return value == null ? null : value.ToString();
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
