@@ -35,12 +35,13 @@ namespace CyborgMouse_V5
 		{
 			bool start = false;
 
-			// A new thread starts only when none exists or the previous one has fully stopped.
+			// A new thread starts only when none exists or the previous one has stopped or been told
+			// to stop.
 			if (m_modeThread == null)
 			{
 				start = true;
 			}
-			else if (m_modeThread.ThreadState == System.Threading.ThreadState.Stopped)
+			else if (!m_modeThreadRun || (m_modeThread.ThreadState & System.Threading.ThreadState.Stopped) != 0)
 			{
 				start = true;
 			}
@@ -75,7 +76,7 @@ namespace CyborgMouse_V5
 				m_modeThreadRun = false;
 			}
 
-			while (m_modeThreadRun)
+			while (m_modeThreadRun && m_modeThread == System.Threading.Thread.CurrentThread)
 			{
 				System.Threading.Thread.Sleep(delay);
 
