@@ -428,7 +428,7 @@ namespace BraveRia
                         // A negative decimal is stored as its two's-complement bit pattern, for
                         // example "-1" becomes 0xFFFFFFFF. This form is accepted on reading but
                         // never produced by the writer, which always writes the unsigned decimal.
-                        value = (uint)(-i);
+                        value = unchecked((uint)i);
                     }
                     else if ((s.Length > 2) && (s[0] == '0') && ((s[1] == 'x') || (s[1] == 'X')))
                     {

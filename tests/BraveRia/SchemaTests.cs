@@ -61,6 +61,7 @@ namespace Tests.BraveRia
             Assert.Equal(0x2Cu, ((Action)block.GetChild(0)).Usage);
             Assert.Equal("hello", ((StringAction)block.GetChild(1)).Value);
             Assert.Equal(500u, ((Temporal)commands.GetCommand(new Guid(Later)).GetChild(0)).Time);
+            Assert.Equal(uint.MaxValue, ((Temporal)Open("[Profile [CommandList [CommandTemporal [Temporal Time=-1]]]]").Root.FindChildRecursive(Temporal.StaticTag)).Time);
             Assert.Equal(new Guid(Fire), ((Cycle)commands.GetCommand(new Guid(Round)).GetChild(0)).Command);
 
             ControlList controls = (ControlList)root.FindChildRecursive(ControlList.StaticTag);
