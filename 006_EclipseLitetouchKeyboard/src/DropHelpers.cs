@@ -31,7 +31,9 @@ namespace Eclipse_Litetouch_Keyboard {
 			}
 
 			if ( !string.IsNullOrEmpty( text ) ) {
-				if ( !text.StartsWith( "http://", System.StringComparison.InvariantCultureIgnoreCase ) )
+				System.Uri parsed;
+				if ( !System.Uri.TryCreate( text, System.UriKind.Absolute, out parsed )
+					&& System.Uri.IsWellFormedUriString( "http://" + text, System.UriKind.Absolute ) )
 					text = "http://" + text;
 				strings.Add( text );
 			}
