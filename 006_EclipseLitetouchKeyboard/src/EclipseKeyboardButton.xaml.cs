@@ -98,10 +98,8 @@ using BraveRia.Schema.SD;
 				m_command = Helpers.FindCommand( assignedGuid, m_commandList ) as CommandAction;
 				// A seed command found only in the seed list is copied into this profile's command
 				// list with a new Guid, so edits never touch the seed.
-				if ( m_command == null && Helpers.IsSeedCommand( assignedGuid ) ) {
-					CommandAction seedCommand = Helpers.FindCommand( assignedGuid, m_commandList ) as CommandAction;
-					if ( seedCommand != null )
-						m_command = Helpers.CopySeedCommand( seedCommand, m_commandList );
+				if ( m_command != null && m_command.Parent != m_commandList && Helpers.IsSeedCommand( assignedGuid ) ) {
+					m_command = Helpers.CopySeedCommand( m_command, m_commandList );
 				}
 			}
 			LoadProgrammingItems();
