@@ -627,6 +627,7 @@ namespace Eclipse_Litetouch_Keyboard
         /// </summary>
         private void PopulateProductList()
         {
+            BindingOperations.ClearBinding(ProductList, ItemsControl.ItemsSourceProperty);
             ProductList.Items.Clear();
 
             Binding binding = new Binding();
