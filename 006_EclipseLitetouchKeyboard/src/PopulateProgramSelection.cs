@@ -39,7 +39,19 @@ namespace Eclipse_Litetouch_Keyboard
 
         private void PopulateApplicationSelectionThread()
         {
-            string[] filePaths = Directory.GetFiles( m_path, m_searchPattern, m_option );
+            string[] filePaths;
+            try
+            {
+                filePaths = Directory.GetFiles( m_path, m_searchPattern, m_option );
+            }
+            catch( IOException )
+            {
+                return;
+            }
+            catch( System.UnauthorizedAccessException )
+            {
+                return;
+            }
             // With no matches FinishedThreadSafe is never called, so no sort is added.
             if( filePaths.Length < 1 )
                 return;
