@@ -681,7 +681,10 @@ namespace Eclipse_Litetouch_Keyboard
                         string s = input.Substring( index1, ( index2 - index1 ) );
                         string converted = converter( s.Trim( localSeperator ) );
                         if( string.Compare( s, converted ) != 0 )
+                        {
                             input = input.Replace( localSeperatorString + s + localSeperatorString, converted );
+                            startpos = index1 - 1 + converted.Length;
+                        }
                     }
                 }
             }
