@@ -18,8 +18,10 @@ namespace Eclipse_Litetouch_Keyboard
         public override void OnApplyTemplate()
         {
             if( ProgrammingContainer != null )
+            {
                 ProgrammingTitle.Content = ProgrammingContainer.ProgrammingTitle;
-            ProgrammingContainer.ToolTip = null;
+                ProgrammingContainer.ToolTip = null;
+            }
             base.OnApplyTemplate();
         }
 
