@@ -190,11 +190,10 @@ namespace AldeRia
             if (this.SimpleMode && action.Value == 0) return new Rectangle();
             string name = Keyboard.UsageToName(action.Usage);
             Size szname = TextRenderer.MeasureText(name, NameFont);
-            // The time width counts only when ShowTime is false, and ShowTime itself is not
-            // consulted by the else branch. The cap is never narrower than the client height, so
-            // it stays at least square.
-            if (ShowTime) return new Rectangle(0, 0, Math.Max(szname.Width + 6 * Margin, clientheight), clientheight);
-            else return new Rectangle(0, 0, Math.Max(szTime.Width, Math.Max(szname.Width + 6 * Margin, clientheight)), clientheight);
+            // The time width counts only when ShowTime is true. The cap is never narrower than the
+            // client height, so it stays at least square.
+            if (ShowTime) return new Rectangle(0, 0, Math.Max(szTime.Width, Math.Max(szname.Width + 6 * Margin, clientheight)), clientheight);
+            else return new Rectangle(0, 0, Math.Max(szname.Width + 6 * Margin, clientheight), clientheight);
         }
 
         private void DrawAction_Keyboard(Graphics g, BraveRia.Schema.SD.Action action, Rectangle rect, bool selected)
