@@ -332,6 +332,7 @@ namespace AldeRia
 		void LoadCommand()
 		{
 			m_name.Text = m_cmd.Name;
+			m_dirty = false;
             m_block.SimpleMode = true;
 
             // Only the first KeyPress block is loaded. If there is none, the block editor keeps
