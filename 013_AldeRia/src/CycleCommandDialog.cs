@@ -124,6 +124,7 @@ namespace AldeRia
 		private void LoadCommand()
 		{
 			EditName.Text			= m_cmd.Name;
+			m_dirty					= false;
 			m_cycles.Command		= m_cmd;
 		}
 		private void SaveCommand()
