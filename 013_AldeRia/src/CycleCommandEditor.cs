@@ -293,6 +293,7 @@ namespace AldeRia
 		private void LoadCommand()
 		{
 			m_name.Text				= m_cmd.Name;
+			m_dirty					= false;
 			m_cycles.LoadData(m_cmd);
 		}
 		private void SaveCommand()
