@@ -65,8 +65,8 @@ namespace Tests.AldeRia
         }
 
         /// <summary>
-        /// The caret threads run while their control is visible and invalidate it from their own
-        /// thread; they are let end before the form is disposed.
+        /// The caret threads run while their control is visible; they are let end before the form
+        /// is disposed.
         /// </summary>
         static void Hide(Form form)
         {
@@ -119,6 +119,8 @@ namespace Tests.AldeRia
                 Clipboard.Clear();
                 Call(block, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 10, block.Height / 2, 0));     // the menu, the clipboard empty
                 Menu(block, 14, "SetDelayDialog", form => ((NumericUpDown)Find(form, "UpDownValue")).Value = 1.5M);
+                Menu(block, 1);     // copy: the key as text beside the actions
+                Assert.Equal("A", Clipboard.GetText());
                 dialog.Refresh();
 
                 CommandAction command = dialog.Command;

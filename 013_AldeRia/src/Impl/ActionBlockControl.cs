@@ -679,11 +679,13 @@ namespace AldeRia.Impl
             }
 
             // Add the action clipboard list to the clipboard
+            DataObject data = new DataObject();
             if (!string.IsNullOrEmpty(plain))
             {
-                Clipboard.SetText(plain, TextDataFormat.UnicodeText);
+                data.SetText(plain, TextDataFormat.UnicodeText);
             }
-            Clipboard.SetData(ClipboardDataFormat, clip);
+            data.SetData(ClipboardDataFormat, clip);
+            Clipboard.SetDataObject(data, true);
         }
 
         private void OnMenuPaste(object o, EventArgs args)
@@ -1163,8 +1165,8 @@ namespace AldeRia.Impl
         }
         
         /// <summary>
-        /// Blinks every 350 ms on a background thread and reads shared fields without locks;
-        /// Invalidate with a rectangle may be called from other threads.
+        /// Blinks every 350 ms on a background thread; the blink itself is posted to the UI
+        /// thread so the items are only read there.
         /// </summary>
         void CaretThreadProc()
         {
@@ -1172,14 +1174,26 @@ namespace AldeRia.Impl
             {
                 if (m_inputfocus)
                 {
-                    m_caretVisible = !m_caretVisible;
-                    int scroll = GetScrollValue();
-                    int x = GetCaretX() - scroll;
-                    Rectangle r = new Rectangle(x - m_caretwidth / 2, 0, m_caretwidth, ClientRectangle.Height);
-                    Invalidate(r);
+                    try
+                    {
+                        BeginInvoke(new MethodInvoker(BlinkCaret));
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        break;
+                    }
                 }
                 Thread.Sleep(350);
             }
+        }
+
+        private void BlinkCaret()
+        {
+            m_caretVisible = !m_caretVisible;
+            int scroll = GetScrollValue();
+            int x = GetCaretX() - scroll;
+            Rectangle r = new Rectangle(x - m_caretwidth / 2, 0, m_caretwidth, ClientRectangle.Height);
+            Invalidate(r);
         }
 
         /// <summary>
