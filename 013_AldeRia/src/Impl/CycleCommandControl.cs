@@ -697,24 +697,34 @@ namespace AldeRia.Impl {
 		}
 
 		/// <summary>
-		/// Runs on its own thread, toggling the caret every 350 ms while the caret is active.
+		/// Runs on its own thread, toggling the caret every 350 ms while the caret is active; the
+		/// blink itself is posted to the UI thread, which owns the items and the control.
 		/// </summary>
 		void CaretThreadProc ()
 		{
 			while (Visible && Created) {
 				if (m_inputfocus) {
-					m_caretVisible = !m_caretVisible;
-
-					int offset = GetScrollValue ();
-					int caretx = GetCaretX () - offset;
-
-					// Invalidates an m_caretwidth-wide band centred on the caret.
-					Rectangle caretrect = new Rectangle (caretx - m_caretwidth / 2, 0, m_caretwidth, ClientRectangle.Height);
-					Invalidate (caretrect);
+					try {
+						BeginInvoke (new MethodInvoker (BlinkCaret));
+					} catch (InvalidOperationException) {
+						break;
+					}
 				}
 
 				Thread.Sleep (350);
 			}
+		}
+
+		void BlinkCaret ()
+		{
+			m_caretVisible = !m_caretVisible;
+
+			int offset = GetScrollValue ();
+			int caretx = GetCaretX () - offset;
+
+			// Invalidates an m_caretwidth-wide band centred on the caret.
+			Rectangle caretrect = new Rectangle (caretx - m_caretwidth / 2, 0, m_caretwidth, ClientRectangle.Height);
+			Invalidate (caretrect);
 		}
 
 		/// <summary>
