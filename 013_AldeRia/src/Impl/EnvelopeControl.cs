@@ -98,8 +98,8 @@ namespace AldeRia.Impl
 
         public bool Dirty
         {
-            // Set by the curve, value and invert setters and by ResetEnvelope, and never cleared
-            // within this control.
+            // Set by the curve, value and invert setters, by handle drags and by ResetEnvelope,
+            // and never cleared within this control.
             get { return m_dirty; }
         }
 
@@ -234,6 +234,7 @@ namespace AldeRia.Impl
             // inverted.
             if (m_vertdrag != 0 || m_horzdrag != 0)
             {
+                m_dirty = true;
                 if (m_vertdrag != 0)
                 {
                     int val;
