@@ -544,6 +544,8 @@ namespace AldeRia.Impl
                         item.Temporal.Time = dialog.Value;
                     }
                 }
+                m_dirty = true;
+                CalculateItemRects();
                 Invalidate();
             }
         }
@@ -722,14 +724,26 @@ namespace AldeRia.Impl
             {
                 if (m_inputfocus)
                 {
-                    m_caretVisible = !m_caretVisible;
-                    int offset = GetScrollValue();
-                    int x = GetCaretX() - offset;
-                    Rectangle rect = new Rectangle(x - (m_caretwidth / 2), 0, m_caretwidth, ClientRectangle.Height);
-                    Invalidate(rect);
+                    try
+                    {
+                        BeginInvoke(new MethodInvoker(BlinkCaret));
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        break;
+                    }
                 }
                 Thread.Sleep(350);
             }
+        }
+
+        private void BlinkCaret()
+        {
+            m_caretVisible = !m_caretVisible;
+            int offset = GetScrollValue();
+            int x = GetCaretX() - offset;
+            Rectangle rect = new Rectangle(x - (m_caretwidth / 2), 0, m_caretwidth, ClientRectangle.Height);
+            Invalidate(rect);
         }
 
         /// <summary>
