@@ -60,7 +60,37 @@ namespace CyborgRAT_5Button
             ApplyLocalizationStrings();
 
             if (EventsInstance.Events != null)
+            {
+                EventsInstance.Events.LanguageChanged.Unregister(Event_LanguageChanged);
                 EventsInstance.Events.LanguageChanged.Register(Event_LanguageChanged);
+            }
+
+            Loaded -= DPISettingValues_Loaded;
+            Loaded += DPISettingValues_Loaded;
+            Unloaded -= DPISettingValues_Unloaded;
+            Unloaded += DPISettingValues_Unloaded;
+        }
+
+        /// <summary>
+        /// Registers for language changes again when the control is shown.
+        /// </summary>
+        private void DPISettingValues_Loaded(object sender, RoutedEventArgs e)
+        {
+            ApplyLocalizationStrings();
+            if (EventsInstance.Events != null)
+            {
+                EventsInstance.Events.LanguageChanged.Unregister(Event_LanguageChanged);
+                EventsInstance.Events.LanguageChanged.Register(Event_LanguageChanged);
+            }
+        }
+
+        /// <summary>
+        /// Unregisters from language changes when the control is removed.
+        /// </summary>
+        private void DPISettingValues_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (EventsInstance.Events != null)
+                EventsInstance.Events.LanguageChanged.Unregister(Event_LanguageChanged);
         }
 
         #endregion //Constructors
