@@ -47,12 +47,12 @@ namespace CyborgRAT_5Button
 
             // We check to see if our thread is busy. We only process the thread when it's done.
             bool processThread = false;
-            // A thread in any state but Stopped is left alone. This includes one still finishing
-            // its last pass after Stop.
+            // A thread that has stopped or been told to stop is replaced; a running one is left
+            // alone.
             if (m_modeThread == null)
                 processThread = true;
             else
-                if (m_modeThread.ThreadState == System.Threading.ThreadState.Stopped)
+                if (!m_modeThreadRun || (m_modeThread.ThreadState & System.Threading.ThreadState.Stopped) != 0)
                     processThread = true;
 
 
@@ -108,7 +108,7 @@ namespace CyborgRAT_5Button
 
             // With no device the flag was cleared above, so the loop never runs and the thread
             // ends.
-            while (m_modeThreadRun)
+            while (m_modeThreadRun && m_modeThread == Thread.CurrentThread)
             {
 
                 // Sleep, Check, Compare, Throw Event
