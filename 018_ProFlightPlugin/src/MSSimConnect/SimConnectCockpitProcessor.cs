@@ -136,7 +136,7 @@ namespace ProFlightPlugin.MSSimConnect
         /// </summary>
         private void InitProcessors()
         {
-            SubSystemProcessor.AddToDataDefinition(EventCode.GearTransit, "GEAR TOTAL PCT EXTENDED", "percentage", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, 0);
+            SubSystemProcessor.AddToDataDefinition(EventCode.GearTransit, "GEAR TOTAL PCT EXTENDED", "percent over 100", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, 0);
             SubSystemProcessor.RegisterDataDefineStruct<FloatData>(EventCode.GearTransit);
             SubSystemProcessor.AddProcessor(new EventChecker(this.Gear));
             SubSystemProcessor.AddProcessor(new EventChecker(this.VacuumLow));
