@@ -96,9 +96,12 @@ namespace ProFlightPlugin.MSSimConnect
             {
                 lock(m_SimLock)
                 {
-                    // The window is created on every call, but an existing session is kept and
-                    // stays bound to the window it was opened with.
-                    SimConnectWindow = new HiddenWindow();
+                    // The window is created only when none exists; an existing session is kept
+                    // and stays bound to the window it was opened with.
+                    if (SimConnectWindow == null)
+                    {
+                        SimConnectWindow = new HiddenWindow();
+                    }
 
                     if (m_SimConnect == null)
                     {
