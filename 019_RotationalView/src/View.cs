@@ -207,6 +207,7 @@ namespace RotationalView
 
 			m_timer = new System.Timers.Timer();
 			m_timer.Interval = m_rotationInterval;
+			m_timer.SynchronizingObject = this;
 			m_timer.Elapsed += new System.Timers.ElapsedEventHandler(timer_Elapsed);
 
 			m_hoverTimer = new System.Timers.Timer();
@@ -322,8 +323,8 @@ namespace RotationalView
 		}
 
 		/// <summary>
-		/// Runs on a thread-pool thread, not the UI thread, because System.Timers.Timer raises
-		/// Elapsed without a synchronizing object here. It moves one frame per tick and stops once
+		/// Runs on the UI thread, because System.Timers.Timer raises Elapsed through the view set
+		/// as its synchronizing object. It moves one frame per tick and stops once
 		/// the target page is reached.
 		/// </summary>
 		private void timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
@@ -433,7 +434,7 @@ namespace RotationalView
 		}
 
 		/// <summary>
-		/// Undoes InitEvents. The last four handlers registered there are not unregistered here.
+		/// Undoes InitEvents.
 		/// </summary>
 		public void Close()
 		{
@@ -444,6 +445,10 @@ namespace RotationalView
 			m_profileEvents.ShiftStateAdded.Unregister(Event_ShiftStateAdded);
 			m_profileEvents.EditorLostFocus.Unregister(Event_EditorLostFocus);
 			m_profileEvents.ProfileButtonActivatedChanged.Unregister(Event_ProfileButtonActivatedChanged);
+			m_profileEvents.Command_SaveasProfile.Unregister(Event_SaveAsProfile);
+			m_profileEvents.Command_SaveProfile.Unregister(Event_SaveProfile);
+			m_profileEvents.Command_ActivateProfile.Unregister(Event_ActivateProfile);
+			m_profileEvents.ViewButtonActivatedChanged.Unregister(Event_ViewButtonState);
 
 			if (m_timer != null) { m_timer.Stop(); }
 			PR(ViewName + ": Closed");
@@ -844,6 +849,8 @@ namespace RotationalView
 			m_dragging = false;
 			this.Cursor = Cursors.Default;
 
+			if (m_viewButtons == null) { return; }
+
 			foreach (FlatButtonView viewButton in m_viewButtons)
 			{
 				if (viewButton.page < 0)
@@ -937,8 +944,9 @@ namespace RotationalView
 		{
 			string commandName = string.Empty;
 			if (m_commandList == null) { return commandName; }
-			// m_shiftstate must be set before painting with a command list loaded; InitShiftState
-			// picks the first shift when none is selected.
+			// InitShiftState picks the first shift when none is selected; with no shift selected
+			// there is no label.
+			if (m_shiftstate == null) { return commandName; }
 			BraveRia.Schema.SD.ControlProgrammable tmpCtrl = m_shiftstate.FindControl(unchecked((uint)hid)) as BraveRia.Schema.SD.ControlProgrammable;
 			if (tmpCtrl == null) { return commandName; }
 
