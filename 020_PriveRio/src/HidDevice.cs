@@ -56,8 +56,8 @@ namespace Zalvazo.Devices
 				IntPtr ptr = IntPtr.Zero;
 				if (SafeNativeMethods.HidD_GetPreparsedData(m_handle, out ptr)) {
 					SafeNativeMethods.HIDP_CAPS caps = new SafeNativeMethods.HIDP_CAPS();
-					// Zero is treated as success; otherwise the report lengths stay 0.
-					if (SafeNativeMethods.HidP_GetCaps(ptr, ref caps) == 0) {
+					// Only HIDP_STATUS_SUCCESS counts as success; otherwise the report lengths stay 0.
+					if (SafeNativeMethods.HidP_GetCaps(ptr, ref caps) == NativeConstants.HIDP_STATUS_SUCCESS) {
 						m_input_length = caps.InputReportByteLength;
 						m_output_length = caps.OutputReportByteLength;
 						m_feature_length = caps.FeatureReportByteLength;
