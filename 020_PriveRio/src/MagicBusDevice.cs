@@ -57,6 +57,7 @@ namespace Zalvazo.Devices
 
 				if (op != IntPtr.Zero)
 				{
+					GCHandle outputPin = new GCHandle();
 					// Each pass issues one overlapped wait-for-command request with a fresh event.
 					while (true)
 					{
@@ -66,6 +67,7 @@ namespace Zalvazo.Devices
 
 						byte[] input = new byte[0];
 						byte[] output = new byte[512];
+						outputPin = GCHandle.Alloc(output, GCHandleType.Pinned);
 						int bytesReturned = 0;
 						SafeNativeMethods.DeviceIoControl(op, MagicBusIoctls.WaitForStringCommand, input,
 															   input.Length, output, output.Length,
@@ -80,6 +82,7 @@ namespace Zalvazo.Devices
 						}
 						else if (result == NativeConstants.WAIT_OBJECT_0 + 1)
 						{
+							outputPin.Free();
 							// A reply holds a 16-byte GUID, 4 bytes that are skipped, and then
 							// UTF-16 text for the rest of the 512 bytes. The text keeps any
 							// trailing nulls.
@@ -104,6 +107,10 @@ namespace Zalvazo.Devices
 
 					}
 					SafeNativeMethods.CloseHandle(op);
+					if (outputPin.IsAllocated)
+					{
+						outputPin.Free();
+					}
 				}
 			}
 		}
