@@ -329,8 +329,14 @@ namespace Zalvazo.DeviceSeeds
                 // -o is used only when the link is absent or did not resolve.
                 if (balias == Guid.Empty && !string.IsNullOrEmpty(guid))
                 {
-                    // Throws FormatException on a malformed Guid.
-                    balias = new Guid(guid);
+                    // A malformed Guid is ignored.
+                    try
+                    {
+                        balias = new Guid(guid);
+                    }
+                    catch (FormatException)
+                    {
+                    }
                 }
 
                 if (balias != Guid.Empty)
@@ -767,11 +773,14 @@ namespace Zalvazo.DeviceSeeds
                     // this will then clear the m_seedCommands - which we move to the Global commandlist
                     Dictionary<Guid, Schema.SD.Controller> controllermap = new Dictionary<Guid, Schema.SD.Controller>();
                     Schema.SD.ControllerList controllerlist = profile.FindChild( Schema.SD.ControllerList.StaticTag ) as Schema.SD.ControllerList;
-                    // The controller list is assumed present and made only of Controllers; a
+                    // The controller list, when present, is assumed made only of Controllers; a
                     // duplicate Guid throws on Add.
-                    foreach ( Schema.SD.Controller t in controllerlist )
+                    if ( controllerlist != null )
                     {
-                        controllermap.Add( t.Guid, t );
+                        foreach ( Schema.SD.Controller t in controllerlist )
+                        {
+                            controllermap.Add( t.Guid, t );
+                        }
                     }
 
                     foreach ( Seed s in seeds )
