@@ -147,6 +147,9 @@ namespace Zalvazo
         [DllImport("user32.dll")]
         public static extern bool DestroyIcon(IntPtr hIcon);
 
+        [DllImport("gdi32.dll")]
+        internal static extern bool DeleteObject(IntPtr hObject);
+
         /// <summary>
         /// Private constructor so the class is used only through its static members.
         /// </summary>

@@ -104,10 +104,17 @@ namespace Zalvazo.Helpers
                 return null;
             }
 
-            // GetHbitmap creates a GDI bitmap handle that this method never releases.
+            // GetHbitmap creates a GDI bitmap handle that is released once the source is created.
             var handle = gdiPlusBitmap.GetHbitmap();
 
-            return Imaging.CreateBitmapSourceFromHBitmap( handle, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions() );
+            try
+            {
+                return Imaging.CreateBitmapSourceFromHBitmap( handle, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions() );
+            }
+            finally
+            {
+                SafeNativeMethods.DeleteObject( handle );
+            }
 	    }
 
         /// <summary>
