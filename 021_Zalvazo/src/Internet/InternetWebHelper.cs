@@ -164,6 +164,7 @@ namespace Zalvazo.Internet
 			string urlFavLocation = string.Empty;
 			System.Xml.XmlDocument xmlHeader = null;
 			string pageHeader = string.Empty;
+			string originalPageHeader = string.Empty;
 
 			// Make sure the URL is prefixes with "http or https"
 			// if not, add http://
@@ -184,6 +185,7 @@ namespace Zalvazo.Internet
 				System.IO.StreamReader stream = new System.IO.StreamReader(response.GetResponseStream());
 
 				StringBuilder header = new StringBuilder();
+				StringBuilder originalHeader = new StringBuilder();
                 // Marked valid as soon as the response arrives, before any parsing, so parse
                 // errors further down do not clear it.
                 m_validUrl = true;
@@ -193,8 +195,9 @@ namespace Zalvazo.Internet
 				while (!stream.EndOfStream)
 				{
 					pageLine = stream.ReadLine();
-					// Lowercased so tag matching is case-insensitive; this also lowercases the
-					// icon href and the title that are later taken from this text.
+					string originalLine = pageLine;
+					// Lowercased so tag matching is case-insensitive; the original-case text is
+					// kept alongside for the icon href and the title.
 					pageLine = pageLine.ToLower();
 
 					// look for the start of the header
@@ -203,6 +206,7 @@ namespace Zalvazo.Internet
 						foundStart = true;
 						// Drops anything before <head> on that line so the buffer starts at the
 						// element the XML parser will treat as root.
+						originalLine = originalLine.Substring(pageLine.IndexOf("<head>"));
 						pageLine = pageLine.Substring(pageLine.IndexOf("<head>"));
 					}
 
@@ -211,6 +215,7 @@ namespace Zalvazo.Internet
 					if (foundStart)
 					{
 						header.Append(pageLine);
+						originalHeader.Append(originalLine);
 					}
 
 					// Look for the end of the header
@@ -229,6 +234,7 @@ namespace Zalvazo.Internet
 
 				// load the Web page header string into an XML document
                 pageHeader = header.ToString();
+                originalPageHeader = originalHeader.ToString();
                 xmlHeader = new System.Xml.XmlDocument();
                 // No resolver, so a DOCTYPE or entity in the page never triggers fetching other
                 // resources while loading.
@@ -262,6 +268,9 @@ namespace Zalvazo.Internet
 								// Throws when the matching link has no href; the outer catch then
 								// abandons the search and the root fallback takes over.
 								urlFavLocation = hrefAttr.Value;
+								int hrefAt = pageHeader.IndexOf(urlFavLocation, StringComparison.Ordinal);
+								if (hrefAt >= 0)
+									urlFavLocation = originalPageHeader.Substring(hrefAt, urlFavLocation.Length);
 
 								// quit looking ... we found what were looking for
 								break;
@@ -289,7 +298,7 @@ namespace Zalvazo.Internet
 					if (string.IsNullOrEmpty(urlFavLocation))
 					{
 						Uri uri = new Uri(url);
-						urlFavLocation = uri.Scheme + "://" + uri.Host + "/favicon.ico";
+						urlFavLocation = new Uri(uri, "/favicon.ico").AbsoluteUri;
 					}
 					else
 					{
@@ -297,7 +306,7 @@ namespace Zalvazo.Internet
 						// if it's relative then update is to be absolute
 						Uri uri = new Uri(url);
 						if (Uri.IsWellFormedUriString(urlFavLocation, UriKind.Relative))
-							urlFavLocation = uri.Scheme + "://" + uri.Host + "/" + urlFavLocation;
+							urlFavLocation = new Uri(uri, urlFavLocation).AbsoluteUri;
 					}
 				}
 				// unable to craft a URL or favicon ...
@@ -345,7 +354,7 @@ namespace Zalvazo.Internet
 						// end tag makes this difference zero or negative, so no title is taken.
 						if ((endTitle - startTitle) > 0)
 						{
-							m_pageTitle = pageHeader.Substring(startTitle, (endTitle - startTitle));
+							m_pageTitle = originalPageHeader.Substring(startTitle, (endTitle - startTitle));
 							m_pageTitle = m_pageTitle.Trim();
 						}
 					}
