@@ -381,7 +381,9 @@ namespace Zalvazo.Branding.BaseBrands.CyborgRAT
 
         private void populateProductList()
         {
-            // WPF throws if Items is not empty when ItemsSource is set, so Items is cleared first.
+            // WPF throws if Items is not empty when ItemsSource is set, so any earlier binding is
+            // removed and Items is cleared first.
+            BindingOperations.ClearBinding(home_ProductList, ItemsControl.ItemsSourceProperty);
             home_ProductList.Items.Clear();
             Binding b = new Binding();
             // List<T> sends no change notifications, so edits to the same list are not shown.
