@@ -312,7 +312,9 @@ namespace Zalvazo.Branding.OtherBrands
 
 		private void populateProductList()
 		{
-			// Direct Items must be empty before ItemsSource is bound, or WPF throws.
+			// Direct Items must be empty before ItemsSource is bound, or WPF throws; an earlier
+			// binding is removed first.
+			BindingOperations.ClearBinding(home_ProductList, ComboBox.ItemsSourceProperty);
 			home_ProductList.Items.Clear();
 			Binding b = new Binding();
 			b.Source = m_seedList;
