@@ -242,7 +242,7 @@ namespace Zalvazo.Devices
             /// </summary>
             [System.Runtime.InteropServices.DllImport("hid.dll")]
             [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-            internal static extern bool HidD_FreePreparsedData(ref System.IntPtr PreparsedData);
+            internal static extern bool HidD_FreePreparsedData(System.IntPtr PreparsedData);
             /// <summary>
             /// Preparsed data obtained here must be released with HidD_FreePreparsedData once the
             /// caps have been read.
