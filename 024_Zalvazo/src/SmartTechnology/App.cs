@@ -25,6 +25,7 @@ namespace SmartTechnology
             // handler and the message box return.
             if (logger != null)
                 logger.BeginInvokeShutdown(System.Windows.Threading.DispatcherPriority.Normal);
+            e.Handled = true;
         }
     }
 }
