@@ -55,7 +55,7 @@ namespace Zalvazo.ProfileEditor_Control
                 // unmanaged resources here.
                 // If disposing is false, 
                 // only the following code is executed.
-                if (backgroundBrush != null)
+                if (backgroundBrush != null && backgroundBrush != SystemBrushes.Window)
                     backgroundBrush.Dispose();
 
                 // Note disposing has been done.
@@ -99,6 +99,7 @@ namespace Zalvazo.ProfileEditor_Control
                 backgroundBrush = new LinearGradientBrush(e.ToolStrip.ClientRectangle,
                     UIColors.ToolStripLight, UIColors.ToolStripDark, 270, true);
                 e.Graphics.FillRectangle(backgroundBrush, e.AffectedBounds);
+                backgroundBrush.Dispose();
                 // Restoring the saved brush keeps the field holding the solid brush for the
                 // connected-area branch and for Dispose.
                 backgroundBrush = orgBrush;
