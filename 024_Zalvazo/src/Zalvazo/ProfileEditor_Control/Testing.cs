@@ -309,7 +309,7 @@ namespace Zalvazo.ProfileEditor_Control
                     // The high word of WParam is the signed wheel delta, and the arithmetic shift
                     // keeps its sign; e.g. 0x00780000 gives 120 (up) and 0xFF880000 gives -120
                     // (down).
-                    int button = (int)m.WParam >> 16;
+                    int button = unchecked((int)m.WParam.ToInt64()) >> 16;
                     // Every case falls through to default, so only the sign decides the text.
                     switch (button)
                     {
