@@ -421,7 +421,7 @@ namespace Zalvazo.ProfileEditor_Control
                     CurrentViewIndex = 0;
             }
 
-            if( RemoveRequired) {
+            if( RemoveRequired && currentView != null) {
                 if (tscToolStripContainer.ContentPanel.Controls.Count > 0) {
                     // The kept old view was first in the panel and the new views were added after
                     // it, so it sits at index 0.
