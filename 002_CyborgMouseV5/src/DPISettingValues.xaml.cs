@@ -98,7 +98,37 @@ namespace CyborgMouse_V5
 			ApplyLocalizationStrings();
 			if (Zalvazo.ProfileEvents.EventsInstance.Events != null)
 			{
+				Zalvazo.ProfileEvents.EventsInstance.Events.LanguageChanged.Unregister(Event_LanguageChanged);
 				Zalvazo.ProfileEvents.EventsInstance.Events.LanguageChanged.Register(Event_LanguageChanged);
+			}
+
+			Loaded -= DPISettingValues_Loaded;
+			Loaded += DPISettingValues_Loaded;
+			Unloaded -= DPISettingValues_Unloaded;
+			Unloaded += DPISettingValues_Unloaded;
+		}
+
+		/// <summary>
+		/// Registers for language changes again when the control is shown.
+		/// </summary>
+		private void DPISettingValues_Loaded(object sender, RoutedEventArgs e)
+		{
+			ApplyLocalizationStrings();
+			if (Zalvazo.ProfileEvents.EventsInstance.Events != null)
+			{
+				Zalvazo.ProfileEvents.EventsInstance.Events.LanguageChanged.Unregister(Event_LanguageChanged);
+				Zalvazo.ProfileEvents.EventsInstance.Events.LanguageChanged.Register(Event_LanguageChanged);
+			}
+		}
+
+		/// <summary>
+		/// Unregisters from language changes when the control is removed.
+		/// </summary>
+		private void DPISettingValues_Unloaded(object sender, RoutedEventArgs e)
+		{
+			if (Zalvazo.ProfileEvents.EventsInstance.Events != null)
+			{
+				Zalvazo.ProfileEvents.EventsInstance.Events.LanguageChanged.Unregister(Event_LanguageChanged);
 			}
 		}
 
