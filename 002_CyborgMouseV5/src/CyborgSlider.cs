@@ -22,12 +22,21 @@ namespace CyborgMouse_V5
 		{
 			base.OnApplyTemplate();
 
-			// The labels exist only after the template is applied, so earlier value changes leave
-			// them unset. A missing part gives null; an element of another type throws on the
-			// cast.
+			// The labels exist only after the template is applied, so they are filled here with
+			// values set earlier. A missing part gives null; an element of another type throws on
+			// the cast.
 			m_leftValueDisplay = (Label)Template.FindName("LeftValueDisplay", this);
 			m_rightValueDisplay = (Label)Template.FindName("RightValueDisplay", this);
 
+			if (m_leftValueDisplay != null)
+			{
+				m_leftValueDisplay.Content = steppedLeftValue();
+			}
+
+			if (m_rightValueDisplay != null)
+			{
+				m_rightValueDisplay.Content = steppedRightValue();
+			}
 		}
 
 		protected override void OnLeftValueChanged(double oldValue, double newValue)
