@@ -141,6 +141,7 @@ namespace AldeRia
 
             if (!String.IsNullOrEmpty(m_cmd.Name) && String.IsNullOrEmpty(EditName.Text))
                 EditName.Text = m_cmd.Name;
+            m_dirty = false;
 
             foreach (Base obj in m_cmd)
             {
