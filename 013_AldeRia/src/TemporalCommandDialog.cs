@@ -108,6 +108,7 @@ namespace AldeRia
 		private void LoadCommand()
 		{
 			EditName.Text = m_cmd.Name;
+			m_dirty = false;
 			m_temporal.Command = m_cmd;
 		}
 		/// <summary>
