@@ -194,17 +194,7 @@ namespace ProFlightPlugin
         /// </summary>
         private static bool EnsureRunOnce()
         {
-            int count = 0;
-            Process[] processes = Process.GetProcesses();
-            foreach(Process p in processes)
-            {
-                if(p.ProcessName.Equals(Process.GetCurrentProcess().ProcessName))
-                {
-                    count++;
-                }
-            }
-
-            return count == 1;
+            return Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName).Length == 1;
 
         }
         private static void HelpMessage()
