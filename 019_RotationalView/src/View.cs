@@ -17,7 +17,6 @@ using Zalvazo.Helpers;
 using Zalvazo.Interfaces;
 using Zalvazo.CustomArgs;
 using Zalvazo.CustomButton;
-using ZalvazoNativeMethods;
 using Zalvazo.Exceptions;
 using System.Diagnostics.CodeAnalysis;
 
