@@ -493,14 +493,15 @@ namespace CyborgMouse_V5 {
             DPIRadioButton3.ApplyTemplate();
             DPIRadioButton4.ApplyTemplate();
 
+            // Fills the four presets with the built-in values without touching the device; a
+            // mouse already plugged in then replaces them with its own.
+            SetDefaults(false);
+
             if (Seeds.Instance.PluggedInSeed != null) {
                 if (OpenMouseAsDPIDevice(Seeds.Instance.PluggedInSeed.LinkName)) {
                     ReadAndSetDpiFromMouse();
                 }
             }
-
-            // Fills the four presets with the built-in values without touching the device.
-            SetDefaults(false);
 
             RunCrosshairAnimation();
 

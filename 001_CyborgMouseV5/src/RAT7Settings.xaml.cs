@@ -633,6 +633,7 @@ namespace CyborgMouse_V5
             this.DPIRadioButton3.ApplyTemplate();
             this.DPIRadioButton4.ApplyTemplate();
 
+            SetDefaults(false);
             // Opens a mouse that is already plugged in when the page is built, rather than waiting
             // for DeviceChanged.
             if ((Zalvazo.DeviceSeeds.Seeds.Instance.PluggedInSeed != null) &&
@@ -641,7 +642,6 @@ namespace CyborgMouse_V5
                 ReadAndSetDpiFromMouse();
             }
 
-            SetDefaults(false);
             RunCrosshairAnimation();
             if (Zalvazo.DeviceSeeds.Seeds.Instance.CurSeedPluggedIn)
             {

@@ -615,6 +615,9 @@ namespace CyborgMouse_V5
             DPIRadioButton3.ApplyTemplate();
             DPIRadioButton4.ApplyTemplate();
 
+            // Fills the four modes with the built-in values without writing to the device.
+            SetDefaults(false);
+
             // A mouse plugged in before the page was built is opened here, so the page does not
             // have to wait for DeviceChanged.
             if (Seeds.Instance.PluggedInSeed != null)
@@ -625,8 +628,6 @@ namespace CyborgMouse_V5
                 }
             }
 
-            // Fills the four modes with the built-in values without writing to the device.
-            SetDefaults(false);
             RunCrosshairAnimation();
 
             if (Seeds.Instance.CurSeedPluggedIn)

@@ -253,6 +253,12 @@ namespace CyborgRAT_5Button
             if (device == null) return false;
 
             m_deviceDPI = new DpiDevice(device);
+            m_readMouseMode = new ReadMouseMode(m_deviceDPI);
+            m_readMouseMode.MouseModeChanged += new EventHandler<MouseModeEventArgs>(MouseModeChanged);
+            // Polling starts only when the page is loaded and visible. Otherwise Settings_Loaded
+            // starts it later.
+            if (this.IsLoaded && this.Visibility == Visibility.Visible)
+                m_readMouseMode.Start();
             this.IsEnabled = true;
             return true;
         }
