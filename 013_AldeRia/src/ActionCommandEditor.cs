@@ -335,8 +335,9 @@ namespace AldeRia
 			m_dirty = false;
             m_block.SimpleMode = true;
 
-            // Only the first KeyPress block is loaded. If there is none, the block editor keeps
-            // whatever block it held before.
+            // Only the first KeyPress block is loaded. If there is none, the block editor is left
+            // empty.
+            m_block.Block = BraveRia.Schema.SD.ActionBlock.CreateNode(null);
             foreach (Base obj in m_cmd)
             {
                 BraveRia.Schema.SD.ActionBlock block = obj as BraveRia.Schema.SD.ActionBlock;

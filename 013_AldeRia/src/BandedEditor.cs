@@ -467,11 +467,13 @@ namespace AldeRia
             {
             Rectangle uppertest = new Rectangle(bandrect.Left, bandrect.Top, bandrect.Width, m_hottrack);
             Rectangle lowertest = new Rectangle(bandrect.Left, bandrect.Bottom - m_hottrack, bandrect.Width, m_hottrack);
+            // With the minimum on the bottom, boundary low is the band's bottom edge.
+            if (Orientation == ControlAxis.EnumAxisOrientation.MinimumOnBottom) { Rectangle swap = uppertest; uppertest = lowertest; lowertest = swap; }
 
-            // Within m_hottrack pixels of a band's top edge, the code treats that edge as boundary
-            // low, and the first band (low 0) has no draggable boundary there. Near the bottom
-            // edge the boundary is Value, and the band ending at 100 has none. Anywhere else in
-            // the band a press splits it.
+            // Within m_hottrack pixels of a band's top edge (bottom edge with the minimum on the
+            // bottom), the code treats that edge as boundary low, and the first band (low 0) has
+            // no draggable boundary there. Near the other edge the boundary is Value, and the band
+            // ending at 100 has none. Anywhere else in the band a press splits it.
             if (uppertest.Contains(e.Location))
               {
               //lower band top, which is same as the higher band bottom, which is same as the axis threshold
@@ -510,6 +512,8 @@ namespace AldeRia
             {
             Rectangle uppertest = new Rectangle(bandrect.Left, bandrect.Top, bandrect.Width, m_hottrack);
             Rectangle lowertest = new Rectangle(bandrect.Left, bandrect.Bottom - m_hottrack, bandrect.Width, m_hottrack);
+            // With the minimum on the bottom, boundary low is the band's bottom edge.
+            if (Orientation == ControlAxis.EnumAxisOrientation.MinimumOnBottom) { Rectangle swap = uppertest; uppertest = lowertest; lowertest = swap; }
 
             // Uses the same hot strips as OnMouseMove, so the cursor shown there tells what a
             // press does: drag a boundary or split at the pointer.
@@ -663,12 +667,13 @@ namespace AldeRia
       }
 
     /// <summary>
-    /// Same as the static overload, measured against the band area below the header cell so mouse
-    /// hit tests line up with painting.
+    /// As the static overload, measured against the band area below the header cell, and from its
+    /// bottom edge when the minimum is on the bottom, so mouse hit tests line up with painting.
     /// </summary>
     private UInt32 GetPercentage(Int32 y)
       {
       Rectangle rectangle = this.BandsRectangle(ClientRectangle);
+      if (Orientation == ControlAxis.EnumAxisOrientation.MinimumOnBottom) { y = rectangle.Top + rectangle.Bottom - y; }
       y -= rectangle.Top;
       if (y < 0) { return 0; }
       if (y > rectangle.Height) { return 100; }
@@ -813,7 +818,7 @@ namespace AldeRia
       foreach (Band band in role)
         {
         CommandList cl = commandList;
-        Rectangle rc = GetBandRect(low, band.Value, rectangle, orientation);
+        Rectangle rc = GetBandRect(low, band.Value, new Rectangle(left, rectangle.Top, width, rectangle.Height), orientation);
 
         graphics.FillRectangle(bandsBackgroundBrush, rc);
         if (orientation == ControlAxis.EnumAxisOrientation.MinimumOnBottom)

@@ -164,6 +164,9 @@ namespace Tests.AldeRia
                 Expect(press.GetChild(1), Event.EnumDeviceType.Keyboard, 6, 7, 1, 0);
                 Expect(release.GetChild(0), Event.EnumDeviceType.Keyboard, 6, 7, 0, 0);
                 Expect(release.GetChild(1), Event.EnumDeviceType.Keyboard, 224, 7, 0, 0);
+                // A command without a KeyPress block opens empty, not with the last command's keys.
+                editor.Command = CommandAction.CreateNode(null);
+                Assert.Equal(0, editor.Command.GetChild(0).NChildren);
                 using (Bitmap bitmap = new Bitmap(200, 40))
                 using (Graphics graphics = Graphics.FromImage(bitmap))
                     ActionCommandEditor.DrawData(graphics, new Rectangle(0, 0, 200, 40), 40, command, null);
@@ -242,6 +245,32 @@ namespace Tests.AldeRia
                     strip.Items["Even"].PerformClick();
                 form.Refresh();
                 Assert.Equal(new uint[] { 33, 67, 100 }, BandValues(editor.Bands));
+
+                // Minimum on the bottom: bands from y 40 up to 240, two pixels a percent. A click
+                // splits at the pointer; a press on a band's bottom edge drags its low boundary.
+                editor.CellHeight = 40;
+                Call(editor, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 100, 60, 0));
+                Assert.Equal(new uint[] { 33, 67, 90, 100 }, BandValues(editor.Bands));
+                Call(editor, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 100, 104, 0));
+                Call(editor, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 1, 100, 140, 0));
+                Call(editor, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 100, 140, 0));
+                Assert.Equal(new uint[] { 33, 50, 90, 100 }, BandValues(editor.Bands));
+
+                // The bands are painted beside the tick columns, not over them.
+                CommandList commands = CommandList.CreateNode(null);
+                CommandAction command = CommandAction.CreateNode(commands);
+                command.Guid = Guid.NewGuid();
+                command.Name = "Fire";
+                foreach (Band band in editor.Bands)
+                    band.Command = command.Guid;
+                using (Bitmap bitmap = new Bitmap(200, 240))
+                using (Graphics graphics = Graphics.FromImage(bitmap))
+                {
+                    BandedEditor.DrawData(graphics, new Rectangle(0, 0, 200, 240), 40, null, SystemColors.Control, commands, ControlAxis.CreateNode(null), null,
+                        editor.Bands, ControlAxis.EnumAxisOrientation.MinimumOnBottom, null, SystemColors.Window, true, true, 4, false, false);
+                    Assert.Equal(SystemColors.Control.ToArgb(), bitmap.GetPixel(1, 50).ToArgb());
+                    Assert.Equal(SystemColors.Control.ToArgb(), bitmap.GetPixel(198, 50).ToArgb());
+                }
             }
         }
 
