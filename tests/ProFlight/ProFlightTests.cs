@@ -56,9 +56,9 @@ namespace Tests.ProFlight
             return output;
         }
 
-        static string Lenses(string dir)
+        static string Lenses(string dir, string panel = "BIP.dev")
         {
-            string line = File.ReadAllLines(Path.Combine(dir, "devices", "BIP.dev")).FirstOrDefault(l => l.StartsWith("feature.B2="));
+            string line = File.ReadAllLines(Path.Combine(dir, "devices", panel)).FirstOrDefault(l => l.StartsWith("feature.B2="));
             return line == null ? null : line.Substring(11);
         }
 
@@ -107,9 +107,9 @@ namespace Tests.ProFlight
         /// (BipProgramming.txt); the packet holds 3 bytes of green bits, then 3 of red bits.
         /// </summary>
         [Theory]
-        [InlineData("-l", SimConnectVariables, "LIGHT LANDING = 1", "ENG ON FIRE:1 = 1")]
-        [InlineData("-f", FsuipcVariables, "0x0D0C = 4", "0x3366 = 1")]
-        public void LensesFollowTheSimulatorAndGoOffWhenItStops(string mode, string variables, string landingLights, string engineFire)
+        [InlineData("-l", SimConnectVariables, "LIGHT LANDING = 1", "ENG ON FIRE:1 = 1", "PARTIAL PANEL AVIONICS = 1")]
+        [InlineData("-f", FsuipcVariables, "0x0D0C = 4", "0x3366 = 1", "0x0B6A = 1")]
+        public void LensesFollowTheSimulatorAndGoOffWhenItStops(string mode, string variables, string landingLights, string engineFire, string electricalFailure)
         {
             string dir = TempDir();
             File.Copy(Path.Combine(Out, "devices", "BIP.dev"), Path.Combine(dir, "devices", "BIP.dev"));
@@ -122,6 +122,15 @@ namespace Tests.ProFlight
                 WaitForLenses(dir, "B2 00 01 01 00 00 00");
                 File.WriteAllText(Path.Combine(dir, "vars.txt"), variables.Replace(landingLights, engineFire));
                 WaitForLenses(dir, "B2 00 01 00 05 00 00");
+                // An electrical failure darkens the panel, and keeps it dark while a second panel
+                // plugged in meanwhile has the states replayed.
+                File.WriteAllText(Path.Combine(dir, "vars.txt"), variables.Replace(landingLights, engineFire + "\n" + electricalFailure));
+                WaitForLenses(dir, "B2 00 00 00 00 00 00");
+                File.Copy(Path.Combine(Out, "devices", "BIP.dev"), Path.Combine(dir, "devices", "BIP2.dev"));
+                for (int i = 0; i < 100 && Lenses(dir, "BIP2.dev") == null; i++)
+                    Thread.Sleep(200);
+                Thread.Sleep(1000);
+                Assert.Equal("B2 00 00 00 00 00 00", Lenses(dir));
             }
             finally
             {

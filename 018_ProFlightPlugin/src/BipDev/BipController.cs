@@ -66,10 +66,10 @@ namespace ProFlightPlugin.BipDev {
         }
 
         private void ElectricalFailure(SimEvent e) {
-            // Unless failure has just begun, the last lit packet is resent, so lenses come back
-            // when power returns.
+            // While the failure lasts a blank packet is sent; otherwise the last lit packet is
+            // resent, so lenses come back when power returns.
             byte[] packet = m_packet;
-            if (e.State != m_ElectricalFailure && e.State) {
+            if (e.State) {
                 // A separate blank packet is used so m_packet keeps lens states during the failure
                 // and HandleEvent can keep updating it.
                 packet = BipDevice.CreateColourDataPacket();

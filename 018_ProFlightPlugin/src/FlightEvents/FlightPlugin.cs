@@ -47,13 +47,15 @@ namespace ProFlightPlugin.FlightEvents
         }
 
         /// <summary>
-        /// Stops by raising a Disconnected event instead of setting the stop flag directly.
+        /// Raises a Disconnected event, so the panels show the lost link, and sets the stop flag.
         /// </summary>
         public void Kill()
         {
             SimEvent e = new SimEvent();
             e.Code = EventCode.Disconnected;
+            e.State = true;
             e.RaiseEvent();
+            Stop();
         }
 
         /// <summary>

@@ -19,9 +19,10 @@ namespace ProFlightPlugin.FlightEvents
 
         public override int Poll ()
         {
-            // Every poll in this state ends the connection, and the result is returned as -1.
+            // Every poll in this state ends the connection; no sleep follows, so the worker sees
+            // the stop flag at once.
             m_Context.Kill ();
-            return (-1);
+            return (0);
         }
 
         /// <summary>
