@@ -105,6 +105,7 @@ namespace Tests.Controllers
 		{
 			Guid balias = Guid.NewGuid();
 			Assert.False(File.Exists(Filenames.MakeDeviceDLLFilename(balias)));
+			Assert.Null(GeneralHelpers.GrabInterface(Filenames.MakeDeviceDLLFilename(balias), "IProfileDevice"));
 			using (Form form = new Form())
 				Assert.Equal("GridView", GridViewsTests.Shown(GridViewsTests.ShowController(form, balias)).Id);
 

@@ -74,9 +74,7 @@ namespace Zalvazo.Helpers
 
             if (!System.IO.File.Exists(filename))
             {
-                // A missing file returns a boxed false, not null, so callers testing only for null
-                // will see a non-null object here.
-                return false;
+                return null;
             }
 
             try

@@ -953,7 +953,9 @@ namespace Zalvazo.ProfileEditor_Control
             // Testing saves the current document to a temporary file and loads it on the device.
             // After the test, the device's previous profile is put back. The title path, the
             // profile name and the dirty flag are restored, because OnSavingDoc and the save
-            // change them.
+            // change them. With no device opened there is nothing to test on.
+            if (m_showingDevice == null)
+                return;
             string tempPath = Path.GetTempFileName();
             string oldPath = docProfile.Doc.Title.Path;
             string oldName = profileSDData.Name;
