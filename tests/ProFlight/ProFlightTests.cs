@@ -62,11 +62,11 @@ namespace Tests.ProFlight
             return line == null ? null : line.Substring(11);
         }
 
-        static void WaitForLenses(string dir, string packet)
+        static void WaitForLenses(string dir, string packet, string panel = "BIP.dev")
         {
-            for (int i = 0; i < 100 && Lenses(dir) != packet; i++)
+            for (int i = 0; i < 100 && Lenses(dir, panel) != packet; i++)
                 Thread.Sleep(200);
-            Assert.Equal(packet, Lenses(dir));
+            Assert.Equal(packet, Lenses(dir, panel));
         }
 
         [Fact]
@@ -127,8 +127,7 @@ namespace Tests.ProFlight
                 File.WriteAllText(Path.Combine(dir, "vars.txt"), variables.Replace(landingLights, engineFire + "\n" + electricalFailure));
                 WaitForLenses(dir, "B2 00 00 00 00 00 00");
                 File.Copy(Path.Combine(Out, "devices", "BIP.dev"), Path.Combine(dir, "devices", "BIP2.dev"));
-                for (int i = 0; i < 100 && Lenses(dir, "BIP2.dev") == null; i++)
-                    Thread.Sleep(200);
+                WaitForLenses(dir, "B2 00 00 00 00 00 00", "BIP2.dev");
                 Thread.Sleep(1000);
                 Assert.Equal("B2 00 00 00 00 00 00", Lenses(dir));
             }
